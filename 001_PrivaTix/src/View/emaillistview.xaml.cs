@@ -1,0 +1,49 @@
+#region Using Directives
+
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Effects;
+using System.Windows.Media.Animation;
+
+
+
+#endregion
+
+namespace PrivaTix.View
+{
+    /// <summary>
+    /// Interaction logic for EMailListView.xaml
+    /// </summary>
+    public partial class EMailListView : System.Windows.Controls.UserControl
+    {
+        int i = 0;
+        public EMailListView()
+        {
+            InitializeComponent();
+        }
+
+        private void OnLoad(object sender, RoutedEventArgs e)
+        {
+            // Must be wired to a DataGrid's Loaded event; any other sender gives null here.
+            var element = sender as DataGrid;
+            element.Focus();
+        }
+
+        private void dataGrid_PreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            // i alternates between 0 and 1, so Tab jumps to btnBackToEMailMenu only when i is 1;
+            // at 0 it just counts the key.
+            if ((e.Key == Key.Tab) && (i == 1))
+            {
+                this.btnBackToEMailMenu.Focus();
+                i--;
+            }
+            else
+            {
+                i++;
+            }
+            
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Windows;
+using PrivaTix.Mvvm.Model;
+using PrivaTix.Mvvm.Notification;
+
+namespace PrivaTix.Configuration.Symbols {
+    /// <summary>
+    /// One symbol row in the list: its key and the path of its image file; both properties notify
+    /// only on an actual change.
+    /// </summary>
+    public class SymbolListItem : ModelBase {
+
+        #region Properties
+        private string mKey;
+        public string Key {
+            get {
+                return mKey;
+            }
+
+            set {
+                if (mKey != value) {
+                    mKey = value;
+                    RaisePropertyChanged("Key");
+                }
+            }
+        }
+
+        private string mImageFilePath;
+        public string ImageFilePath {
+            get {
+                return mImageFilePath;
+            }
+
+            set {
+                if (mImageFilePath != value) {
+                    mImageFilePath = value;
+                    RaisePropertyChanged("ImageFilePath");
+                }
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace PrivaTix.Configuration.View
+{
+    /// <summary>
+    /// Interaction logic for FontSettingsView.xaml
+    /// </summary>
+    public partial class FontSettingsView : UserControl
+    {
+        public String selected_color = "";
+
+        public FontSettingsView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Methode zur Farbauswahl.
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            System.Windows.Forms.ColorDialog color = new System.Windows.Forms.ColorDialog();
+            color.ShowDialog();
+            // Color.Name gives a known colour's name, or the ARGB value in hex for a custom
+            // colour.
+            selected_color = color.Color.Name;
+        }
+    }
+}
