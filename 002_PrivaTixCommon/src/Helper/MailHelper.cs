@@ -80,7 +80,7 @@ namespace PrivaTix.Common.Helper
                     imap.ServerCertificateValidate += Validate;
 
                     // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                    if(account.SSLMode == EMailAccountSSLModes.None)
+                    if(account.SSLMode == EMailAccountSSLModes.NORMAL)
                     {
                         imap.Connect(account.ServerName, account.Port);
                     }
@@ -217,7 +217,7 @@ namespace PrivaTix.Common.Helper
                 imap.ServerCertificateValidate += Validate;
 
                 // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                if (account.SSLMode == EMailAccountSSLModes.None)
+                if (account.SSLMode == EMailAccountSSLModes.NORMAL)
                 {
                     imap.Connect(account.ServerName, account.Port);
                 }
@@ -289,7 +289,7 @@ namespace PrivaTix.Common.Helper
                         pop3.ServerCertificateValidate += Validate;
 
                         // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                        if(account.SSLMode == EMailAccountSSLModes.None)
+                        if(account.SSLMode == EMailAccountSSLModes.NORMAL)
                         {
                             pop3.Connect(account.ServerName, account.Port);
                         }
@@ -416,7 +416,7 @@ namespace PrivaTix.Common.Helper
                     pop3.ServerCertificateValidate += Validate;
 
                     // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                    if (account.SSLMode == EMailAccountSSLModes.None)
+                    if (account.SSLMode == EMailAccountSSLModes.NORMAL)
                     {
                         pop3.Connect(account.ServerName, account.Port);
                     }
@@ -482,7 +482,7 @@ namespace PrivaTix.Common.Helper
                     smtp.ReceiveTimeout = new TimeSpan(0, 1, 0);
 
                     // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                    if(eMail.EMailAccount.SSLModeSmtp == EMailAccountSSLModes.None)
+                    if(eMail.EMailAccount.SSLModeSmtp == EMailAccountSSLModes.NORMAL)
                     {
                         smtp.Connect(eMail.EMailAccount.OutServerName, eMail.EMailAccount.OutPort);
                     }
@@ -572,7 +572,7 @@ namespace PrivaTix.Common.Helper
                         {
                             account.Port = 993;
                         }
-                        else if (account.Port == 0 && account.SSLMode == EMailAccountSSLModes.None)
+                        else if (account.Port == 0 && account.SSLMode == EMailAccountSSLModes.NORMAL)
                         {
                             account.Port = 143;
                         }
@@ -581,7 +581,7 @@ namespace PrivaTix.Common.Helper
                             account.Port = 143;
                         }
 
-                        if(account.SSLMode == EMailAccountSSLModes.None)
+                        if(account.SSLMode == EMailAccountSSLModes.NORMAL)
                         {
                             imap.Connect(account.ServerName, account.Port);
                         }
@@ -618,7 +618,7 @@ namespace PrivaTix.Common.Helper
                         {
                             account.Port = 995;
                         }
-                        else if(account.Port == 0 && account.SSLMode == EMailAccountSSLModes.None)
+                        else if(account.Port == 0 && account.SSLMode == EMailAccountSSLModes.NORMAL)
                         {
                             account.Port = 110;
                         }
@@ -627,7 +627,7 @@ namespace PrivaTix.Common.Helper
                             account.Port = 110;
                         }
 
-                        if(account.SSLMode == EMailAccountSSLModes.None)
+                        if(account.SSLMode == EMailAccountSSLModes.NORMAL)
                         {
                             pop3.Connect(account.ServerName, account.Port);
                         }
@@ -695,7 +695,7 @@ namespace PrivaTix.Common.Helper
                         {
                             account.OutPort = 465;
                         }
-                        else if (account.OutPort == 0 && account.SSLModeSmtp == EMailAccountSSLModes.None)
+                        else if (account.OutPort == 0 && account.SSLModeSmtp == EMailAccountSSLModes.NORMAL)
                         {
                             account.OutPort = 587;
                         }
@@ -705,7 +705,7 @@ namespace PrivaTix.Common.Helper
                         }
 
                         // Evtl. muss STARTTLS verwendet werden, obwohl SSL ausgewählt wurde
-                        if(account.SSLModeSmtp == EMailAccountSSLModes.None)
+                        if(account.SSLModeSmtp == EMailAccountSSLModes.NORMAL)
                         {
                             smtp.Connect(account.OutServerName, account.OutPort);
                         }

@@ -258,7 +258,7 @@ namespace PrivaTix.Common.Model
             Recipients.Clear();
 
             if (addressbook != null && EMailData != null) {
-                if (EMailData.To.Count == 0 && EMailAccount != null && SourceListView == EMailListViewType.Inbox) {
+                if (EMailData.To.Count == 0 && EMailAccount != null && SourceListView == EMailListViewType.Received) {
                     Contact newc = new Contact();
                     newc.EMail = EMailAccount.EMail;
                     Recipients.Add(newc);
