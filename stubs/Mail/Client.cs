@@ -269,9 +269,15 @@ namespace Limilabs.Client.POP3
             ReconnectWithStartTLS();
         }
 
+        /// <summary>
+        /// The UIDs of the session, in the order of the message numbers; a deleted message keeps
+        /// its number until the session ends.
+        /// </summary>
+        private IList<string> uids;
+
         public List<string> GetAll()
         {
-            return Run(() => Service.GetMessageUids().ToList());
+            return Run(() => (uids = Service.GetMessageUids()).ToList());
         }
 
         public byte[] GetMessageByUID(string uid)
@@ -289,7 +295,7 @@ namespace Limilabs.Client.POP3
 
         private int IndexOf(string uid)
         {
-            int index = Service.GetMessageUids().IndexOf(uid);
+            int index = (uids ?? (uids = Service.GetMessageUids())).IndexOf(uid);
             if (index < 0)
             {
                 throw new ServerException("No message has the UID " + uid);
