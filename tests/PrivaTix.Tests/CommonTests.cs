@@ -148,6 +148,7 @@ namespace PrivaTix.Tests
       mail.Recipients.Add(new Contact { EMail = "bernd@example.org" });
       var helper = new MailHelper();
       helper.SaveDraft(mail);
+      Assert.Equal(EMailState.Draft, mail.EMailState);
 
       var descriptor = helper.LoadEMailDescriptorsFromDevice(new List<EMailAccount> { account }, EMailListViewType.Draft).Single();
       Assert.Equal("Draft subject", descriptor.Subject);

@@ -10,7 +10,6 @@ using PrivaTix.ViewModel;
 using Microsoft.Win32;
 using System.Speech.Synthesis;
 using System.Net.Mail;
-using PrivaTix.Services.Speech;
 using System.Speech.Recognition;
 using System.Windows.Threading;
 using System.ComponentModel;

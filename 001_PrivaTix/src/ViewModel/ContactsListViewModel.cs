@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Data;
 
-using PrivaTix.Bll;
 using PrivaTix.Mvvm.Locator;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.ViewModel;
@@ -15,7 +14,6 @@ using PrivaTix.Common.Model;
 using PrivaTix.Common.Exceptions;
 
 using PrivaTix.Common.Helper;
-using PrivaTix.Common.Maths;
 
 using PrivaTix.Common.Configs;
 

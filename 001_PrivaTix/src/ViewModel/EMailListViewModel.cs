@@ -39,7 +39,7 @@ namespace PrivaTix.ViewModel
             {
                 // A new command is built on every read, so the delete action follows the current
                 // EMailListViewType even if the type changes after the first binding.
-                if (EMailListViewType == EMailListViewType.ReceivedEMails || EMailListViewType == EMailListViewType.DraftEMails || EMailListViewType == EMailListViewType.SentEMails)
+                if (EMailListViewType == EMailListViewType.Received || EMailListViewType == EMailListViewType.Draft || EMailListViewType == EMailListViewType.Sent)
                 {
                     _operationCommand = new RelayCommand(DeleteEMail);
                 }
@@ -95,7 +95,7 @@ namespace PrivaTix.ViewModel
         /// </summary>
         public void OnLoad()
         {
-            if (EMailListViewType == EMailListViewType.ReceivedEMails)
+            if (EMailListViewType == EMailListViewType.Received)
             {
                 CheckForNewEMails();
                 StartTimer();
@@ -289,13 +289,13 @@ namespace PrivaTix.ViewModel
         {
             Messenger.Instance.Send<ViewModelBase>(this, "cmdSetCurrentContent");
 
-            if(EMailListViewType == EMailListViewType.DeletedEMails)
+            if(EMailListViewType == EMailListViewType.Deleted)
                                 Messenger.Instance.Send("cmdSetHeaderDeletedEMails");
-            if (EMailListViewType == EMailListViewType.DraftEMails)
+            if (EMailListViewType == EMailListViewType.Draft)
                                 Messenger.Instance.Send("cmdSetHeaderDraftEMails");
-            if (EMailListViewType == EMailListViewType.ReceivedEMails)
+            if (EMailListViewType == EMailListViewType.Received)
                                 Messenger.Instance.Send("cmdSetHeaderReceivedEMails");
-            if (EMailListViewType == EMailListViewType.SentEMails)
+            if (EMailListViewType == EMailListViewType.Sent)
                                 Messenger.Instance.Send("cmdSetHeaderSentEMails");
         }
         #endregion // ShowCommand
@@ -315,7 +315,7 @@ namespace PrivaTix.ViewModel
                 if (cmdActionButton1 == null)
                 {
                     // The three live lists open the mail; the deleted list restores it instead.
-                    if(EMailListViewType == EMailListViewType.ReceivedEMails || EMailListViewType == EMailListViewType.DraftEMails || EMailListViewType == EMailListViewType.SentEMails)
+                    if(EMailListViewType == EMailListViewType.Received || EMailListViewType == EMailListViewType.Draft || EMailListViewType == EMailListViewType.Sent)
                     {
                         cmdActionButton1 = new RelayCommand(ReadEMail);
                     }
@@ -347,7 +347,7 @@ namespace PrivaTix.ViewModel
                
                 // A draft opens in the write view so it can be edited; every other mail opens
                 // read-only.
-                if (EMailListViewType == EMailListViewType.DraftEMails)
+                if (EMailListViewType == EMailListViewType.Draft)
                 {
                     // Show the email for writing
                     WriteEMailViewModel oWriteViewModel = new WriteEMailViewModel();
@@ -378,23 +378,23 @@ namespace PrivaTix.ViewModel
                 MailHelper oMailHelper = new MailHelper();
                 EMail oEMail = oMailHelper.LoadEmailFromDevice(CurrentSelectedEMail.EMLPath, mCurrentSelectedEMail.EMailAccount);
                 ReadEMailViewModel oViewModel = new ReadEMailViewModel(oEMail);
-                if (oViewModel.EMail.CurrentListView == EMailListViewType.DeletedEMails)
+                if (oViewModel.EMail.CurrentListView == EMailListViewType.Deleted)
                 {
                     string strFromPath = string.Empty;
                     // If the source list is none of the three known lists, the state stays Deleted
                     // and the source path stays empty.
                     EMailState oNewEmailState = EMailState.Deleted;
-                    if (oViewModel.EMail.SourceListView == EMailListViewType.DraftEMails)
+                    if (oViewModel.EMail.SourceListView == EMailListViewType.Draft)
                     {
                         strFromPath = UserDataStorageHelper.GetDraftEMailPath();
                         oNewEmailState = EMailState.Draft;
                     }
-                    else if (oViewModel.EMail.SourceListView == EMailListViewType.ReceivedEMails)
+                    else if (oViewModel.EMail.SourceListView == EMailListViewType.Received)
                     {
                         strFromPath = UserDataStorageHelper.GetReceivedEMailPath();
                         oNewEmailState = EMailState.Read;
                     }
-                    else if(oViewModel.EMail.SourceListView == EMailListViewType.SentEMails)
+                    else if(oViewModel.EMail.SourceListView == EMailListViewType.Sent)
                     {
                         strFromPath = UserDataStorageHelper.GetSentEMailPath();
                         oNewEmailState = EMailState.Sent;
@@ -407,7 +407,7 @@ namespace PrivaTix.ViewModel
                     string strToPath;
                     // Sent mail uses the outgoing port and has no account-type folder, which
                     // matches the path DeleteEMail reads from.
-                    if (oViewModel.EMail.SourceListView == EMailListViewType.SentEMails)
+                    if (oViewModel.EMail.SourceListView == EMailListViewType.Sent)
                     {
                       strToPath  = Path.Combine(strFromPath, oViewModel.EMail.EMailAccount.ServerName + "_" + oViewModel.EMail.EMailAccount.OutPort + "_" + oViewModel.EMail.EMailAccount.UserName);
                     }
@@ -442,7 +442,7 @@ namespace PrivaTix.ViewModel
             {
                 if (cmdActionButton2 == null)
                 {
-                    if(EMailListViewType == EMailListViewType.ReceivedEMails || EMailListViewType == EMailListViewType.DraftEMails || EMailListViewType == EMailListViewType.SentEMails)
+                    if(EMailListViewType == EMailListViewType.Received || EMailListViewType == EMailListViewType.Draft || EMailListViewType == EMailListViewType.Sent)
                     {
                         cmdActionButton2 = new RelayCommand(DeleteEMail);
                     }
@@ -473,15 +473,15 @@ namespace PrivaTix.ViewModel
                 if (MessageBoxResult.Yes == ret)
                 {
                     string fromPath = string.Empty;
-                    if (oViewModel.EMail.CurrentListView == EMailListViewType.ReceivedEMails)
+                    if (oViewModel.EMail.CurrentListView == EMailListViewType.Received)
                     {
                         fromPath = UserDataStorageHelper.GetReceivedEMailPath();
                     }
-                    else if (oViewModel.EMail.CurrentListView == EMailListViewType.DraftEMails)
+                    else if (oViewModel.EMail.CurrentListView == EMailListViewType.Draft)
                     {
                         fromPath = UserDataStorageHelper.GetDraftEMailPath();
                     }
-                    else if (oViewModel.EMail.CurrentListView == EMailListViewType.SentEMails)
+                    else if (oViewModel.EMail.CurrentListView == EMailListViewType.Sent)
                     {
                         fromPath = UserDataStorageHelper.GetSentEMailPath();
                     }
@@ -505,7 +505,7 @@ namespace PrivaTix.ViewModel
                     oMailHelper.DeleteEmail(fromFile, oViewModel.EMail);
                     // The source list is left as it was, so RecoverEMail can send the mail back to
                     // where it came from.
-                    oViewModel.EMail.CurrentListView = EMailListViewType.DeletedEMails;
+                    oViewModel.EMail.CurrentListView = EMailListViewType.Deleted;
                     oViewModel.EMail.EMailState = PrivaTix.Common.Helper.EMailState.Deleted;
                     oMailHelper.SaveEMail(toPath, oViewModel.EMail);
                     LoadEMailListDescriptors();
@@ -569,7 +569,7 @@ namespace PrivaTix.ViewModel
                     // fetches, and other account types give an empty list.
                     unreadMails = oMailHelper.GetUnseenEMailsFromIMAP(oAccount);
                 }
-                else if(oAccount.AccountType == EMailAccountType.POP3)
+                else if(oAccount.AccountType == EMailAccountType.Pop3)
                 {
                     unreadMails = oMailHelper.GetEMailsFromPOP3(oAccount);
                 }
@@ -606,27 +606,27 @@ namespace PrivaTix.ViewModel
             // Load the emails from storage to the model.
             EMailListDescriptorList.Clear();
             eMailAccounts.Clear();
-            if (EMailListViewType == EMailListViewType.ReceivedEMails)
+            if (EMailListViewType == EMailListViewType.Received)
             {
                 // The received list loads only POP3 accounts; the other lists load only IMAP
                 // accounts.
-                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.POP3));
-                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts,EMailListViewType.ReceivedEMails);
+                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.Pop3));
+                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts,EMailListViewType.Received);
             }
-            else if (EMailListViewType == EMailListViewType.DraftEMails)
+            else if (EMailListViewType == EMailListViewType.Draft)
             {
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
-                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.DraftEMails);
+                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Draft);
             }
-            else if (EMailListViewType == EMailListViewType.SentEMails)
+            else if (EMailListViewType == EMailListViewType.Sent)
             {
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
-                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.SentEMails);
+                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Sent);
             }
-            else if (EMailListViewType == EMailListViewType.DeletedEMails)
+            else if (EMailListViewType == EMailListViewType.Deleted)
             {
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
-                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.DeletedEMails);
+                loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Deleted);
             }
             foreach (EMailListDescriptor oEMailListDescriptor in loadedEmails)
             {

@@ -102,7 +102,7 @@ namespace PrivaTix.ViewModel
             // A new list view model is made on every call, so no state carries over from an
             // earlier visit to a folder.
             EMailListViewModel emvm = new EMailListViewModel();
-            emvm.EMailListViewType = Common.Helper.EMailListViewType.ReceivedView;
+            emvm.EMailListViewType = Common.Helper.EMailListViewType.Received;
             // The folder type has to be set before ShowCommand runs, since that command shows the
             // list for the current type.
             if (emvm.ShowCommand != null)
@@ -114,7 +114,7 @@ namespace PrivaTix.ViewModel
         private void ShowDraftMails()
         {
             EMailListViewModel emvm = new EMailListViewModel();
-            emvm.EMailListViewType = Common.Helper.EMailListViewType.DraftView;
+            emvm.EMailListViewType = Common.Helper.EMailListViewType.Draft;
             if (emvm.ShowCommand != null)
             {
                 emvm.ShowCommand.Execute(null);
@@ -124,7 +124,7 @@ namespace PrivaTix.ViewModel
         private void ShowDeletedMails()
         {
             EMailListViewModel emvm = new EMailListViewModel();
-            emvm.EMailListViewType = Common.Helper.EMailListViewType.RecycleView;
+            emvm.EMailListViewType = Common.Helper.EMailListViewType.Deleted;
             if (emvm.ShowCommand != null)
             {
                 emvm.ShowCommand.Execute(null);
@@ -134,7 +134,7 @@ namespace PrivaTix.ViewModel
         private void ShowSentMails()
         {
             EMailListViewModel emvm = new EMailListViewModel();
-            emvm.EMailListViewType = Common.Helper.EMailListViewType.SentView;
+            emvm.EMailListViewType = Common.Helper.EMailListViewType.Sent;
             if (emvm.ShowCommand != null)
             {
                 emvm.ShowCommand.Execute(null);

@@ -551,15 +551,14 @@ namespace PrivaTix.ViewModel
                 {
                     MailHelper m = new MailHelper();
 
-                    // A draft opened from the draft list is removed from the draft folder before
-                    // sending, so it does not remain as a draft. If sending then fails, the draft
-                    // file is already gone.
-                    if (EMail.SourceListView == EMailListViewType.DRAFT && EMail.EMailState == EMailState.NONE)
+                    // A saved draft (MailHelper.SaveDraft marks it Draft) is removed from the draft
+                    // folder before sending, so it does not remain as a draft. If sending then
+                    // fails, the draft file is already gone.
+                    if (EMail.SourceListView == EMailListViewType.Draft && EMail.EMailState == EMailState.Draft)
                     {
-                        // The draft folder is keyed by account type and by server, port and user
-                        // name, for example "smtp.example_587_user"; this must match the path used
-                        // when the draft was saved.
-                        string path = IOPath.Combine(IOPath.Combine(UserDataStorageHelper.GetDraftEMailPath(), EMail.EMailAccount.AccountType.ToString()), EMail.EMailAccount.OutServerName + "_" + EMail.EMailAccount.OutPort + "_" + EMail.EMailAccount.UserName);
+                        // The draft folder is keyed by account type and by incoming server, port
+                        // and user name, for example "imap.example_143_user", as SaveDraft stores it.
+                        string path = IOPath.Combine(IOPath.Combine(UserDataStorageHelper.GetDraftEMailPath(), EMail.EMailAccount.AccountType.ToString()), EMail.EMailAccount.ServerName + "_" + EMail.EMailAccount.Port + "_" + EMail.EMailAccount.UserName);
                         m.DeleteEmail(path, EMail);
                     }
 

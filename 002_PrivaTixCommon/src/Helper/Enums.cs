@@ -8,6 +8,11 @@ namespace PrivaTix.Common.Helper
     {
         IMAP = 0,
         Pop3 = 1,
+        /// <summary>
+        /// OUT and OUTEXCHANGE ask for the accounts that send; every account does.
+        /// </summary>
+        OUT = 2,
+        OUTEXCHANGE = 3
     }
 
     public enum EMailAccountSSLModes
@@ -34,7 +39,8 @@ namespace PrivaTix.Common.Helper
         Unread = 1,
         Sent = 2,
         Draft = 3,
-        Deleted = 4
+        Deleted = 4,
+        New = 5
     }
 
     public enum Language

@@ -819,6 +819,7 @@ namespace PrivaTix.Common.Helper
             {
                 eMail.SourceListView = EMailListViewType.Draft;
                 eMail.CurrentListView = EMailListViewType.Draft;
+                eMail.EMailState = EMailState.Draft;
 
                 // The content is used as the HTML body, so line breaks are turned into <br> to
                 // keep them. This changes eMail.Content itself, so saving the same draft twice

@@ -1,0 +1,11 @@
+namespace PrivaTix.ViewModel
+{
+    /// <summary>
+    /// What the contact list does with the selected contact.
+    /// </summary>
+    public enum ActionMode
+    {
+        Edit,
+        Delete
+    }
+}
