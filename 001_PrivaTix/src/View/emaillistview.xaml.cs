@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Animation;
+using PrivaTix.ViewModel;
 
 
 
@@ -28,6 +29,13 @@ namespace PrivaTix.View
             // Must be wired to a DataGrid's Loaded event; any other sender gives null here.
             var element = sender as DataGrid;
             element.Focus();
+
+            // Starts the mail check of the received list.
+            EMailListViewModel model = DataContext as EMailListViewModel;
+            if (model != null)
+            {
+                model.OnLoadCmd.Execute(null);
+            }
         }
 
         private void dataGrid_PreviewKeyDown(object sender, KeyEventArgs e)

@@ -54,7 +54,11 @@ namespace PrivaTix.View
     
         private void OnLoad(object sender, RoutedEventArgs e)
         {
-            
+            ReadEMailViewModel model = DataContext as ReadEMailViewModel;
+            if (model != null)
+            {
+                model.OnLoadCmd.Execute(null);
+            }
         }
 
         void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

@@ -405,11 +405,11 @@ namespace PrivaTix.ViewModel
                     string fromFile = Path.Combine((Path.Combine(UserDataStorageHelper.GetDeletedEMailPath(), oViewModel.EMail.EMailAccount.AccountType.ToString())), oViewModel.EMail.EMailAccount.ServerName + "_" +  oViewModel.EMail.EMailAccount.Port + "_" + oViewModel.EMail.EMailAccount.UserName);
 
                     string strToPath;
-                    // Sent mail uses the outgoing port and has no account-type folder, which
-                    // matches the path DeleteEMail reads from.
+                    // Sent mail uses the outgoing server and port and has no account-type folder,
+                    // as MailHelper.SendEMail stores it.
                     if (oViewModel.EMail.SourceListView == EMailListViewType.Sent)
                     {
-                      strToPath  = Path.Combine(strFromPath, oViewModel.EMail.EMailAccount.ServerName + "_" + oViewModel.EMail.EMailAccount.OutPort + "_" + oViewModel.EMail.EMailAccount.UserName);
+                      strToPath  = Path.Combine(strFromPath, oViewModel.EMail.EMailAccount.OutServerName + "_" + oViewModel.EMail.EMailAccount.OutPort + "_" + oViewModel.EMail.EMailAccount.UserName);
                     }
                     else
                     {
@@ -488,10 +488,10 @@ namespace PrivaTix.ViewModel
 
                     string fromFile;
                     // The folder is chosen from the selected entry's state, not its list: only
-                    // sent mail has an outgoing-port folder with no account-type level.
+                    // sent mail has an outgoing server and port folder with no account-type level.
                     if(CurrentSelectedEMail.EMailState == PrivaTix.Common.Helper.EMailState.Sent)
                     {
-                        fromFile = Path.Combine(fromPath,  oViewModel.EMail.EMailAccount.ServerName + "_" + oViewModel.EMail.EMailAccount.OutPort + "_" + oViewModel.EMail.EMailAccount.UserName);
+                        fromFile = Path.Combine(fromPath,  oViewModel.EMail.EMailAccount.OutServerName + "_" + oViewModel.EMail.EMailAccount.OutPort + "_" + oViewModel.EMail.EMailAccount.UserName);
                     }
                     else
                     {
