@@ -1,11 +1,9 @@
 using System.Windows;
 using PrivaTix.Common;
 using PrivaTix.Common.Configs;
-using PrivaTix.Common.Enums;
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;
 using PrivaTix.Configuration.Properties;
-using PrivaTix.Mvvm.Message;
 using PrivaTix.Mvvm.Messaging;
 using PrivaTix.Mvvm.Translations;
 

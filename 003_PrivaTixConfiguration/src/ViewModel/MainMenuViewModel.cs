@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using PrivaTix.Common.Configs;
-using PrivaTix.Common.Enums;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;
 using PrivaTix.Mvvm.Messaging;

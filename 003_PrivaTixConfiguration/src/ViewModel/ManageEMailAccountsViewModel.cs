@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using PrivaTix.Common;
 using PrivaTix.Common.Configs;
-using PrivaTix.Common.Enums;
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;
 using PrivaTix.Mvvm.Commanding;
