@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 
 namespace PrivaTix.Mvvm.Translations
@@ -15,7 +14,7 @@ namespace PrivaTix.Mvvm.Translations
     #region Members
     private const string FileName = "Translations.xml";
 
-    private static List<Translation> translations = new List<Translation>();
+    private static Dictionary<string, Translation> translations = new Dictionary<string, Translation>();
 
     private static string language;
     #endregion
@@ -43,9 +42,9 @@ namespace PrivaTix.Mvvm.Translations
     {
       get
       {
-        var translation = translations.FirstOrDefault(t => t.Key == key);
+        Translation translation;
         string text;
-        if (translation != null
+        if (translations.TryGetValue(key, out translation)
             && ((language != null && translation.Texts.TryGetValue(language, out text))
                 || (DefaultLanguage != null && translation.Texts.TryGetValue(DefaultLanguage, out text))))
         {
@@ -63,7 +62,7 @@ namespace PrivaTix.Mvvm.Translations
       string file = Path.Combine(FilePath, FileName);
       CopyShippedFile(Path.Combine(Path.Combine(ApplicationFilePath, "Translations"), FileName), file);
 
-      var loaded = new List<Translation>();
+      var loaded = new Dictionary<string, Translation>();
       if (File.Exists(file))
       {
         foreach (var element in XDocument.Load(file).Root.Elements("Translation"))
@@ -73,7 +72,11 @@ namespace PrivaTix.Mvvm.Translations
           {
             translation.AddTranslation(text.Name.LocalName, text.Value);
           }
-          loaded.Add(translation);
+          // The first entry of a key counts.
+          if (!loaded.ContainsKey(translation.Key))
+          {
+            loaded.Add(translation.Key, translation);
+          }
         }
       }
       translations = loaded;
