@@ -16,7 +16,6 @@ namespace PrivaTix.Mvvm.Messaging
 
     private class Registration
     {
-      public object Recipient;
       public string Token;
       public Type PayloadType;
       public Delegate Action;
@@ -33,12 +32,12 @@ namespace PrivaTix.Mvvm.Messaging
     #region Methods
     public void Register(object recipient, string token, Action action)
     {
-      Add(recipient, token, null, action);
+      Add(token, null, action);
     }
 
     public void Register<T>(object recipient, string token, Action<T> action)
     {
-      Add(recipient, token, typeof(T), action);
+      Add(token, typeof(T), action);
     }
 
     public void Send(string token)
@@ -57,11 +56,14 @@ namespace PrivaTix.Mvvm.Messaging
       }
     }
 
-    private void Add(object recipient, string token, Type payloadType, Delegate action)
+    /// <summary>
+    /// Nothing unregisters, so the recipient is not kept.
+    /// </summary>
+    private void Add(string token, Type payloadType, Delegate action)
     {
       lock (registrations)
       {
-        registrations.Add(new Registration { Recipient = recipient, Token = token, PayloadType = payloadType, Action = action });
+        registrations.Add(new Registration { Token = token, PayloadType = payloadType, Action = action });
       }
     }
 
