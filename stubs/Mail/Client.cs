@@ -102,13 +102,12 @@ namespace Limilabs.Client
                 {
                     Service.Authenticate(user, password);
                 }
-                return true;
             });
         }
 
         public void Close()
         {
-            Run(() => { Service.Disconnect(true); return true; });
+            Run(() => Service.Disconnect(true));
         }
 
         public void Dispose()
@@ -127,13 +126,18 @@ namespace Limilabs.Client
         /// </summary>
         protected void ReconnectWithStartTLS()
         {
-            Run(() => { Service.Disconnect(true); return true; });
+            Run(() => Service.Disconnect(true));
             Open(host, port, SecureSocketOptions.StartTls);
         }
 
         protected static List<TExtension> Extensions<TExtension>(bool startTLS, TExtension extension)
         {
             return startTLS ? new List<TExtension> { extension } : new List<TExtension>();
+        }
+
+        internal void Run(Action action)
+        {
+            Run(() => { action(); return true; });
         }
 
         internal T Run<T>(Func<T> action)
@@ -160,7 +164,7 @@ namespace Limilabs.Client
         {
             this.host = host;
             this.port = port;
-            Run(() => { Service.Connect(host, port, options); return true; });
+            Run(() => Service.Connect(host, port, options));
         }
 
         internal static byte[] ToEml(MimeMessage message)
@@ -240,7 +244,6 @@ namespace Limilabs.Client.IMAP
                 var id = new UniqueId((uint)uid);
                 Service.Inbox.AddFlags(id, MessageFlags.Deleted, true);
                 Service.Inbox.Expunge(new[] { id });
-                return true;
             });
         }
     }
@@ -290,7 +293,7 @@ namespace Limilabs.Client.POP3
         /// </summary>
         public void DeleteMessageByUID(string uid)
         {
-            Run(() => { Service.DeleteMessage(IndexOf(uid)); return true; });
+            Run(() => Service.DeleteMessage(IndexOf(uid)));
         }
 
         private int IndexOf(string uid)
