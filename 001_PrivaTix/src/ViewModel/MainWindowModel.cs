@@ -32,7 +32,6 @@ namespace PrivaTix.ViewModel
         private RelayCommand cmdInitViewModel;
         private string windowTitle = "PrivaTix";
         private string header = "PrivaTix";
-        private UserSettings mUserSettings = new UserSettings();
 
         public MainWindowModel()
         {
@@ -46,7 +45,8 @@ namespace PrivaTix.ViewModel
             }
 
             // The language passed to LoadTranslations is read from the settings.
-            mUserSettings.LoadUserSettings();
+            UserSettings userSettings = new UserSettings();
+            userSettings.LoadUserSettings();
 
             string programPath = AppDomain.CurrentDomain.BaseDirectory;
 
@@ -57,14 +57,9 @@ namespace PrivaTix.ViewModel
             Translator.ApplicationFilePath = programPath;
             Translator.FilePath = UserDataStorageHelper.GetTranslationsPath();
             Translator.DefaultLanguage = "en";
-            Translator.LoadTranslations(mUserSettings.Language.ToString());
+            Translator.LoadTranslations(userSettings.Language.ToString());
 
             SetHeader("PrivaTix.MainWindow.Header.MainMenu");
-        }
-
-        public UserSettings UserSettings
-        {
-            get { return mUserSettings; }
         }
 
         /// <summary>
