@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts a mail server on this machine for the mail tests and for trials: Debian's postfix (SMTP)
-# and dovecot (IMAP, POP3) on loopback, with one system user whose mail lands in ~/Maildir.
+# and dovecot (IMAP, POP3) on loopback, with one system user whose mail lands in ~/Maildir and
+# who is addressed at localhost or privatix.test. Postfix logs SMTP clients in through dovecot.
 # Installs what is missing; running it again does no harm. Run as root.
 # Settings (the tests read the same ones): PRIVATIX_MAIL_USER, PRIVATIX_MAIL_PASSWORD.
 set -euo pipefail
@@ -17,12 +18,21 @@ fi
 id "$user" >/dev/null 2>&1 || useradd -m "$user"
 echo "$user:$password" | chpasswd
 
-postconf -e 'inet_interfaces = loopback-only' 'inet_protocols = ipv4' 'mydestination = localhost' 'home_mailbox = Maildir/'
+postconf -e 'inet_interfaces = loopback-only' 'inet_protocols = ipv4' 'mydestination = localhost, privatix.test' 'home_mailbox = Maildir/' \
+  'smtpd_sasl_auth_enable = yes' 'smtpd_sasl_type = dovecot' 'smtpd_sasl_path = private/auth'
 cat > /etc/dovecot/conf.d/99-privatix.conf <<'CONF'
 mail_location = maildir:~/Maildir
 disable_plaintext_auth = no
+auth_mechanisms = plain login
 ssl = no
 listen = 127.0.0.1
+service auth {
+  unix_listener /var/spool/postfix/private/auth {
+    mode = 0660
+    user = postfix
+    group = postfix
+  }
+}
 CONF
 if [ ! -f /etc/dovecot/private/dovecot.pem ]; then
   mkdir -p /etc/dovecot/private

@@ -29,7 +29,7 @@ namespace PrivaTix.Tests
     private static readonly int ImapPort = int.Parse(Setting("PRIVATIX_IMAP_PORT", "143"));
     private static readonly int Pop3Port = int.Parse(Setting("PRIVATIX_POP3_PORT", "110"));
     private static readonly int SmtpPort = int.Parse(Setting("PRIVATIX_SMTP_PORT", "25"));
-    private static readonly string Address = User + "@" + Setting("PRIVATIX_MAIL_DOMAIN", "localhost");
+    private static readonly string Address = User + "@" + Setting("PRIVATIX_MAIL_DOMAIN", "privatix.test");
 
     private static EMailAccount Account(EMailAccountType type, bool leaveMailOnServer)
     {
@@ -47,6 +47,7 @@ namespace PrivaTix.Tests
       var mail = new EMail { EMailAccount = account, Subject = subject, Content = "<html><body>Hallo</body></html>" };
       mail.Recipients.Add(new Contact { EMail = Address });
       mail.Attachments.AddRange(attachments);
+      Assert.True(mail.Validate());
       new MailHelper().SendEMail(mail);
       return subject;
     }
@@ -125,6 +126,7 @@ namespace PrivaTix.Tests
       var wrong = Account(EMailAccountType.IMAP, true);
       wrong.Password = "wrong";
       Assert.Equal("Authentication failed", Assert.Throws<ServerException>(() => helper.CheckEMailAccount(wrong)).Message);
+      Assert.Equal("Authentication failed", Assert.Throws<ServerException>(() => helper.ConnectSmtp(wrong)).Message);
 
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();
