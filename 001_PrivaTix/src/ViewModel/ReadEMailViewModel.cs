@@ -724,7 +724,7 @@ namespace PrivaTix.ViewModel
             ReplyBuilder builder = htmlMail.Reply();
             builder.IncludeAttachments = true;
             builder.HtmlReplyTemplate = htmlTemplate;
-            builder.SubjectReplyTemplate = "AW: [Original.Subject]";
+            builder.SubjectReplyTemplate = prefix + " [Original.Subject]";
             MailBuilder expreplyBuilder = builder.Reply(textMail.Sender);
 
             IMail exbuildmail = expreplyBuilder.Create();
@@ -741,7 +741,7 @@ namespace PrivaTix.ViewModel
                 ReplyBuilder builder1 = exbuildmail.Reply();
                 builder1.IncludeAttachments = true;
                 builder1.HtmlReplyTemplate = htmlTemplate;
-                builder1.SubjectReplyTemplate = "AW: [Original.Subject]";
+                builder1.SubjectReplyTemplate = prefix + " [Original.Subject]";
                 expreplyBuilder = builder1.Reply(textMail.Sender);
 
                 exbuildmail = expreplyBuilder.Create();
