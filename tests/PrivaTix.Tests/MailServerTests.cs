@@ -6,6 +6,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Limilabs.Client;
+using MailKit.Net.Smtp;
+using MailKit.Security;
+using MimeKit;
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;
 using Xunit;
@@ -105,8 +108,20 @@ namespace PrivaTix.Tests
       var leave = Account(EMailAccountType.Pop3, true);
       var take = Account(EMailAccountType.Pop3, false);
       var helper = new MailHelper();
-      string subject = Send(leave);
-      FetchUntil(() => helper.GetEMailsFromPOP3(leave), subject);
+
+      // A Message-ID with a character no file name holds: the list entry still opens the file.
+      string subject = "Test " + Guid.NewGuid().ToString("N");
+      var message = new MimeMessage { Subject = subject, MessageId = "a/" + subject.Substring(5) + "@privatix.test", Body = new TextPart("plain") { Text = "Hallo" } };
+      message.From.Add(MailboxAddress.Parse(Address));
+      message.To.Add(MailboxAddress.Parse(Address));
+      using (var smtp = new SmtpClient())
+      {
+        smtp.Connect(Host, SmtpPort, SecureSocketOptions.None);
+        smtp.Authenticate(User, Password);
+        smtp.Send(message);
+      }
+      var fetched = FetchUntil(() => helper.GetEMailsFromPOP3(leave), subject);
+      Assert.Equal(subject, helper.LoadEmailFromDevice(fetched.EMLPath, leave).Subject);
 
       ForgetReceived(take);
       Assert.Contains(helper.GetEMailsFromPOP3(take), d => d.Subject == subject);

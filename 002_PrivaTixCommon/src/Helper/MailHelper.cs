@@ -173,7 +173,7 @@ namespace PrivaTix.Common.Helper
                             descriptor.Subject = e.Subject;
                             descriptor.Sender = e.Sender;
                             descriptor.Date = e.Date;
-                            descriptor.EMLPath = emailStoragePath + "\\" + e.UID + ".eml";
+                            descriptor.EMLPath = emailStoragePath + "\\" + tempMessageId + ".eml";
 
                             finalOutputList.Add(descriptor);
                         }
@@ -373,7 +373,7 @@ namespace PrivaTix.Common.Helper
                                 descriptor.Subject = e.Subject;
                                 descriptor.Sender = e.Sender;
                                 descriptor.Date = e.Date;
-                                descriptor.EMLPath = emailStoragePath + "\\" + e.UID + ".eml";
+                                descriptor.EMLPath = emailStoragePath + "\\" + tempMessageId + ".eml";
 
                                 finalOutputList.Add(descriptor);
                             }
