@@ -169,6 +169,8 @@ namespace PrivaTix.Tests
     {
       string text = new HtmlToText().Convert("<html><head><style>p {}</style></head><body><p>Hallo &amp; <b>willkommen</b></p>Zeile<br/>zwei</body></html>");
       Assert.Equal("Hallo & willkommen\r\nZeile\r\nzwei", text);
+      Assert.Equal("Hallo Welt", new HtmlToText().Convert("Hallo<p>Welt</p>"));
+      Assert.Equal("Name Wert", new HtmlToText().Convert("<td>Name</td><td>Wert</td>"));
     }
   }
 }

@@ -4,8 +4,8 @@ using System.Text.RegularExpressions;
 namespace PrivaTix.Common.Helper
 {
     /// <summary>
-    /// Gives the plain text of an HTML string: scripts, styles and tags removed, line breaks kept,
-    /// entities decoded.
+    /// Gives the plain text of an HTML string: scripts and styles removed, each tag replaced by a
+    /// word boundary, line breaks kept, entities decoded.
     /// </summary>
     public class HtmlToText
     {
@@ -19,7 +19,7 @@ namespace PrivaTix.Common.Helper
             string text = Regex.Replace(html, @"<(script|style|head)[^>]*>.*?</\1\s*>", string.Empty, RegexOptions.IgnoreCase | RegexOptions.Singleline);
             text = Regex.Replace(text, @"\s+", " ");
             text = Regex.Replace(text, @"<br\s*/?>|</(p|div|tr|li|h\d)\s*>", "\r\n", RegexOptions.IgnoreCase);
-            text = Regex.Replace(text, @"<[^>]*>", string.Empty);
+            text = Regex.Replace(Regex.Replace(text, @"<[^>]*>", " "), " +", " ");
             text = WebUtility.HtmlDecode(text);
             return Regex.Replace(text, @"[ \t]*\r\n[ \t]*", "\r\n").Trim();
         }
