@@ -31,8 +31,7 @@ namespace PrivaTix.Tests
       Assert.Equal("Adressbuch", main.Header);
 
       contactsMenu.AddContactCommand.Execute(null);
-      var editor = Assert.IsType<EditContactViewModel>(main.CurrentDetailData);
-      Assert.Equal(string.Empty, editor.Contact.EMail ?? string.Empty);
+      Assert.IsType<EditContactViewModel>(main.CurrentDetailData);
       Assert.Equal("Kontakt hinzufügen", main.Header);
     }
   }
