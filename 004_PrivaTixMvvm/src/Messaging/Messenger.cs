@@ -57,7 +57,8 @@ namespace PrivaTix.Mvvm.Messaging
     }
 
     /// <summary>
-    /// Nothing unregisters, so the recipient is not kept.
+    /// Nothing unregisters: a registration, and the recipient its action refers to, stay for the
+    /// program's run.
     /// </summary>
     private void Add(string token, Type payloadType, Delegate action)
     {

@@ -3,7 +3,7 @@ using PrivaTix.Mvvm.Notification;
 namespace PrivaTix.Mvvm.Model
 {
   /// <summary>
-  /// Base of the bindable models; each model keeps its own change state.
+  /// Base of the bindable models: change notification through NotificationBase.
   /// </summary>
   public class ModelBase : NotificationBase
   {
