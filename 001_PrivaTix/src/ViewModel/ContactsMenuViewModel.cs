@@ -13,6 +13,8 @@ namespace PrivaTix.ViewModel
     [Locator("ContactsMenuView")]
     public class ContactsMenuViewModel : ViewModelBase
     {
+        #region Standard ICommands (Click und Return)
+
         private RelayCommand cmdAddContact;
         private RelayCommand cmdEditContacts;
         private RelayCommand cmdDeleteContacts;
@@ -62,6 +64,10 @@ namespace PrivaTix.ViewModel
             }
         }
 
+        #endregion
+
+        #region Private Methoden
+
         /// <summary>
         /// The editor gets a new contact and returns to this menu.
         /// </summary>
@@ -92,5 +98,7 @@ namespace PrivaTix.ViewModel
             Messenger.Instance.Send<string>("MainMenuView", "cmdSetCurrentContentByName");
             Messenger.Instance.Send("cmdSetHeaderMainMenu");
         }
+
+        #endregion
     }
 }

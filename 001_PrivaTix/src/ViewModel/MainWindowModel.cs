@@ -17,6 +17,8 @@ namespace PrivaTix.ViewModel
     [Locator("MainWindow")]
     public class MainWindowModel : ViewModelBase
     {
+        #region Members
+
         /// <summary>
         /// Every "cmdSetHeader" + name message sets the text "PrivaTix.MainWindow.Header." + name.
         /// </summary>
@@ -32,6 +34,10 @@ namespace PrivaTix.ViewModel
         private RelayCommand cmdInitViewModel;
         private string windowTitle = "PrivaTix";
         private string header = "PrivaTix";
+
+        #endregion
+
+        #region Konstruktoren & Destruktoren & Initialisierung
 
         public MainWindowModel()
         {
@@ -61,6 +67,10 @@ namespace PrivaTix.ViewModel
 
             SetHeader("PrivaTix.MainWindow.Header.MainMenu");
         }
+
+        #endregion
+
+        #region Properties
 
         /// <summary>
         /// The view model shown in the content area; its DataTemplate picks the view.
@@ -98,6 +108,10 @@ namespace PrivaTix.ViewModel
             }
         }
 
+        #endregion
+
+        #region Standard ICommands (Click und Return)
+
         /// <summary>
         /// Run by the window once it has loaded: shows the main menu.
         /// </summary>
@@ -111,6 +125,10 @@ namespace PrivaTix.ViewModel
                 return this.cmdInitViewModel;
             }
         }
+
+        #endregion
+
+        #region Private Methoden
 
         private void SetCurrentContentByName(string viewModelName)
         {
@@ -127,5 +145,7 @@ namespace PrivaTix.ViewModel
             this.Header = Translations[key];
             this.WindowTitle = "PrivaTix - " + this.Header;
         }
+
+        #endregion
     }
 }
