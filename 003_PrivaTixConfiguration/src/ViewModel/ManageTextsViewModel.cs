@@ -151,8 +151,9 @@ namespace PrivaTix.Configuration.ViewModel
                 .ToList()
                 .Count > 0;
 
-            if (hasChanges
-                && MessageBoxResult.Yes == MessageBox.Show(this.Translations["PrivaTix.Config.ManageTextsView.DlgChanges.Text"],
+            // With unsaved changes the user must confirm leaving; answering No stays on this screen.
+            if (!hasChanges
+                || MessageBoxResult.Yes == MessageBox.Show(this.Translations["PrivaTix.Config.ManageTextsView.DlgChanges.Text"],
                                                            this.Translations["PrivaTix.Config.ManageTextsView.DlgChanges.Title"],
                                                            MessageBoxButton.YesNo,
                                                            MessageBoxImage.Question))
@@ -160,9 +161,6 @@ namespace PrivaTix.Configuration.ViewModel
                 Messenger.Instance.Send<string>("UserSettingsView", "cmdSetCurrentContentByName");
                 Messenger.Instance.Send("cmdSetHeaderUserSettings"); 
             }
-
-            Messenger.Instance.Send<string>("UserSettingsView", "cmdSetCurrentContentByName");
-            Messenger.Instance.Send("cmdSetHeaderUserSettings");
         }
 
         private void LoadTranslations()
