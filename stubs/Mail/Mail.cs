@@ -216,7 +216,9 @@ namespace Limilabs.Mail
             {
                 builder.To.Add(address);
             }
-            builder.Subject = Fill(SubjectReplyTemplate);
+            // A subject that already begins with the template's prefix (e.g. "AW: ") is kept as it is.
+            string prefix = SubjectReplyTemplate.Split(new[] { "[Original.Subject]" }, StringSplitOptions.None)[0];
+            builder.Subject = prefix.Length > 0 && (original.Subject ?? string.Empty).StartsWith(prefix) ? original.Subject : Fill(SubjectReplyTemplate);
             if (original.IsHtml)
             {
                 Match body = Regex.Match(original.Html, @"<body[^>]*>(.*)</body>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
