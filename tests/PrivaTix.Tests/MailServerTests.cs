@@ -48,7 +48,7 @@ namespace PrivaTix.Tests
     {
       string subject = "Test " + Guid.NewGuid().ToString("N");
       var mail = new EMail { EMailAccount = account, Subject = subject, Content = "<html><body>Hallo</body></html>" };
-      mail.Recipients.Add(new Contact { EMail = Address });
+      mail.Recipients.Add(new Contact { EMail = Address, FirstName = "Anna", LastName = "Muster" });
       mail.Attachments.AddRange(attachments);
       Assert.True(mail.Validate());
       new MailHelper().SendEMail(mail);
@@ -98,6 +98,7 @@ namespace PrivaTix.Tests
       Assert.True(File.Exists(descriptor.EMLPath + "MetaInfo"));
       var received = helper.LoadEmailFromDevice(descriptor.EMLPath, account);
       Assert.Equal("notes.txt", received.EMailData.Attachments.Single().FileName);
+      Assert.Equal("Anna Muster", received.EMailData.To.Single().GetMailboxes().Single().Name);
 
       Assert.DoesNotContain(helper.GetUnseenEMailsFromIMAP(account), d => d.Subject == subject);
     }

@@ -870,11 +870,11 @@ namespace PrivaTix.Common.Helper
                 foreach (var recipient in eMail.Recipients)
                 {
                     // A display name is set only when both first and last name are present. The
-                    // two parts are joined with no separator between them.
+                    // two parts are joined with one space between them.
                     if (string.IsNullOrEmpty(recipient.FirstName) || string.IsNullOrEmpty(recipient.LastName))
                         builder.To.Add(new MailBox(recipient.EMail));
                     else
-                        builder.To.Add(new MailBox(recipient.EMail, (recipient.FirstName + recipient.LastName)));
+                        builder.To.Add(new MailBox(recipient.EMail, (recipient.FirstName + " " + recipient.LastName)));
                 }
 
                 builder.From.Add(new MailBox(eMail.EMailAccount.EMail, eMail.EMailAccount.Name));
