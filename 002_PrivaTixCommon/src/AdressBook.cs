@@ -94,6 +94,12 @@ namespace PrivaTix.Common
 
         public void AddContact(Contact contact)
         {
+            // The file is read first, so the address check and the new ID see the stored contacts.
+            if (mAdressBookXml == null)
+            {
+                LoadAdressBook();
+            }
+
             // A contact whose e-mail is already in the list is rejected, so addresses stay unique
             // as long as they are added through this method.
             if (!CheckEMailAdressAlreadyExits(contact.EMail))

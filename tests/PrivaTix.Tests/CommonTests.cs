@@ -47,6 +47,10 @@ namespace PrivaTix.Tests
 
       reloaded = OpenAdressBook(folder);
       Assert.Equal("Anne", reloaded.Contacts.Single().FirstName);
+
+      // A book whose file has not been read yet reads it before it adds.
+      new AdressBook { DirectoryPath = folder, FileName = "AdressBook.xml" }.AddContact(new Contact { FirstName = "Carl", LastName = "Kurz", EMail = "carl@example.org" });
+      Assert.Equal(new[] { "anna@example.org", "carl@example.org" }, OpenAdressBook(folder).Contacts.Select(c => c.EMail).OrderBy(e => e));
     }
 
     [Fact]
@@ -123,6 +127,14 @@ namespace PrivaTix.Tests
       var last = OpenAccounts(folder).EMailAccounts.Single();
       Assert.Equal(anna.ID, last.ID);
       Assert.Equal("Changed", last.Name);
+
+      var carl = NewAccount("carl");
+      carl.AccountType = EMailAccountType.Pop3;
+      var mixed = OpenAccounts(folder);
+      mixed.AddEMailAccount(carl);
+      Assert.Equal("carl", mixed.GetEMailAccountsOfType(EMailAccountType.Pop3).Single().UserName);
+      Assert.Equal("anna", mixed.GetEMailAccountsOfType(EMailAccountType.IMAP).Single().UserName);
+      Assert.Equal(2, mixed.GetEMailAccountsOfType(EMailAccountType.OUT).Count);
     }
 
     [Fact]

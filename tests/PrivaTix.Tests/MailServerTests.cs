@@ -101,6 +101,19 @@ namespace PrivaTix.Tests
       Assert.Equal("Anna Muster", received.EMailData.To.Single().GetMailboxes().Single().Name);
 
       Assert.DoesNotContain(helper.GetUnseenEMailsFromIMAP(account), d => d.Subject == subject);
+
+      // The mail read from disk is deleted on the server: POP3 no longer finds it.
+      helper.DeleteEmailFromServer(received);
+      Assert.DoesNotContain(helper.GetEMailsFromPOP3(Account(EMailAccountType.Pop3, true)), d => d.Subject == subject);
+
+      // A mail that cannot be written to disk stays on the server, even when it is not kept there.
+      string unsaved = Send(account);
+      ForgetReceived(account);
+      Directory.CreateDirectory(Path.Combine(UserDataStorageHelper.GetReceivedEMailPath(), "IMAP"));
+      File.WriteAllText(Path.Combine(UserDataStorageHelper.GetReceivedEMailPath(), "IMAP", Host + "_" + ImapPort + "_" + User), "");
+      Assert.ThrowsAny<IOException>(() => FetchUntil(() => helper.GetUnseenEMailsFromIMAP(Account(EMailAccountType.IMAP, false)), unsaved));
+      ForgetReceived(account);
+      FetchUntil(() => helper.GetEMailsFromPOP3(Account(EMailAccountType.Pop3, true)), unsaved);
     }
 
     [Fact]
@@ -143,6 +156,11 @@ namespace PrivaTix.Tests
       wrong.Password = "wrong";
       Assert.Equal("Authentication failed", Assert.Throws<ServerException>(() => helper.CheckEMailAccount(wrong)).Message);
       Assert.Equal("Authentication failed", Assert.Throws<ServerException>(() => helper.ConnectSmtp(wrong)).Message);
+
+      // STARTTLS that the server does not offer is refused, not left out.
+      var startTls = Account(EMailAccountType.IMAP, true);
+      startTls.SSLMode = EMailAccountSSLModes.STARTTLS;
+      Assert.Throws<ServerException>(() => helper.CheckEMailAccount(startTls));
 
       var listener = new TcpListener(IPAddress.Loopback, 0);
       listener.Start();

@@ -608,23 +608,26 @@ namespace PrivaTix.ViewModel
             eMailAccounts.Clear();
             if (EMailListViewType == EMailListViewType.Received)
             {
-                // The received list loads only POP3 accounts; the other lists load only IMAP
-                // accounts.
+                // Every list loads the mail of both POP3 and IMAP accounts.
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.Pop3));
+                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
                 loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts,EMailListViewType.Received);
             }
             else if (EMailListViewType == EMailListViewType.Draft)
             {
+                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.Pop3));
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
                 loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Draft);
             }
             else if (EMailListViewType == EMailListViewType.Sent)
             {
+                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.Pop3));
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
                 loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Sent);
             }
             else if (EMailListViewType == EMailListViewType.Deleted)
             {
+                eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.Pop3));
                 eMailAccounts.AddRange(UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.IMAP));
                 loadedEmails = oMailHelper.LoadEMailDescriptorsFromDevice(eMailAccounts, EMailListViewType.Deleted);
             }

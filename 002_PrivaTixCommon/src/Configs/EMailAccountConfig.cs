@@ -282,7 +282,9 @@ namespace PrivaTix.Common.Configs
 
             if (EMailAccounts != null && EMailAccounts.Count > 0)
             {
+                // Every account sends, so OUT asks for all of them.
                 accounts = from account in EMailAccounts
+                           where type == EMailAccountType.OUT || account.AccountType == type
                            select account;
             }
 

@@ -578,11 +578,9 @@ namespace PrivaTix.Common.Configs
 
 
 
-                // The first-save path writes fixed border defaults instead of the current border
-                // properties.
-                wndborderSettings.Add(new XElement("UseWindowsBorderSize", true));
-                wndborderSettings.Add(new XElement("BorderColor", "Black"));
-                wndborderSettings.Add(new XElement("BorderSize", "2"));
+                wndborderSettings.Add(new XElement("UseWindowsBorderSize", UseWinBorderSettings));
+                wndborderSettings.Add(new XElement("BorderColor", BorderColor));
+                wndborderSettings.Add(new XElement("BorderSize", BorderSize));
 
       
 

@@ -14,7 +14,7 @@ namespace PrivaTix.Common.Exceptions
         }
 
         public EMailAccountInformationNullException(string message)
-            : base(message)
+            : base(null, message)
         {
 
         }

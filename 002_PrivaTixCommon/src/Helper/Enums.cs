@@ -9,7 +9,8 @@ namespace PrivaTix.Common.Helper
         IMAP = 0,
         Pop3 = 1,
         /// <summary>
-        /// OUT and OUTEXCHANGE ask for the accounts that send; every account does.
+        /// OUT asks for the accounts that send; every account does. No account is of type
+        /// OUTEXCHANGE.
         /// </summary>
         OUT = 2,
         OUTEXCHANGE = 3

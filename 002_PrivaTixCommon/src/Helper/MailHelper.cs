@@ -92,6 +92,8 @@ namespace PrivaTix.Common.Helper
 
                         if (supportsStartTLS)
                             imap.StartTLS();
+                        else
+                            throw new ServerException("STARTTLS is not supported by the server");
                     }
                     else
                     {
@@ -112,22 +114,9 @@ namespace PrivaTix.Common.Helper
                     {
                         var eml = imap.GetMessageByUID(uid);
                         IMail email = new MailBuilder().CreateFromEml(eml);
-
-                        // When mail is not to be kept on the server, each message is deleted right
-                        // after it has been downloaded, before anything is written to disk.
-                        if (!account.LeaveMailOnServer)
-                        {
-                            imap.DeleteMessageByUID(uid);
-                        }
                         
                         EMailDataList.Add(email);
                     }
-
-                    
-
-                    // The server session ends before any file is written. From here on the
-                    // messages exist only in memory until they are saved below.
-                    imap.Close();
 
                     foreach (IMail email in EMailDataList)
                     {
@@ -149,6 +138,8 @@ namespace PrivaTix.Common.Helper
                         if ( !File.Exists( Path.Combine(emailStoragePath, tempMessageId + ".eml") ) )
                         {
                             var e = new EMail(email, account, EMailState.Unread);
+                            // The server's UID is kept with the mail, so it can be deleted there later.
+                            e.UID = uidList[EMailDataList.IndexOf(email)].ToString();
                             e.SourceListView = EMailListViewType.Received;
                             e.CurrentListView = EMailListViewType.Received;
                             this.SaveEMail(emailStoragePath, e);
@@ -178,6 +169,18 @@ namespace PrivaTix.Common.Helper
                             finalOutputList.Add(descriptor);
                         }
                     }
+
+                    // When mail is not to be kept on the server, the messages are deleted there
+                    // only after all of them have been written to disk.
+                    if (!account.LeaveMailOnServer)
+                    {
+                        foreach (long uid in uidList)
+                        {
+                            imap.DeleteMessageByUID(uid);
+                        }
+                    }
+
+                    imap.Close();
                 }
 
                 return finalOutputList;
@@ -186,7 +189,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[GetUnseenEMailsFromIMAP] ", e.Message);
+                Logger.Error("[GetUnseenEMailsFromIMAP] " + e.Message);
 
                 #endregion
                 throw e;
@@ -195,7 +198,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[GetUnseenEMailsFromIMAP] ", e.Message);
+                Logger.Error("[GetUnseenEMailsFromIMAP] " + e.Message);
 
                 #endregion
                 throw e;
@@ -203,8 +206,7 @@ namespace PrivaTix.Common.Helper
         }
 
         /// <summary>
-        /// Connects, logs in and deletes the one message with this UID. No mailbox is selected
-        /// first.
+        /// Connects, logs in, selects the inbox and deletes the one message with this UID.
         /// </summary>
         public void DeleteEMailsFromIMAP(EMailAccount account, long uid)
         {
@@ -229,6 +231,8 @@ namespace PrivaTix.Common.Helper
 
                     if (supportsStartTLS)
                         imap.StartTLS();
+                    else
+                        throw new ServerException("STARTTLS is not supported by the server");
                 }
                 else
                 {
@@ -236,6 +240,8 @@ namespace PrivaTix.Common.Helper
                 }
 
                 imap.UseBestLogin(account.UserName, account.Password);
+
+                imap.SelectInbox();
 
                 imap.DeleteMessageByUID(uid);
 
@@ -247,7 +253,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[DeleteEMailsFromIMAP] ", e.Message);
+                Logger.Error("[DeleteEMailsFromIMAP] " + e.Message);
 
                 #endregion
                 throw e;
@@ -256,7 +262,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[DeleteEMailsFromIMAP] ", e.Message);
+                Logger.Error("[DeleteEMailsFromIMAP] " + e.Message);
 
                 #endregion
                 throw e;
@@ -301,6 +307,8 @@ namespace PrivaTix.Common.Helper
 
                             if (supportsStartTLS)
                                 pop3.STLS();
+                            else
+                                throw new ServerException("STARTTLS is not supported by the server");
                         }
                         else
                         {
@@ -314,9 +322,11 @@ namespace PrivaTix.Common.Helper
                         List<IMail> mails = new List<IMail>();
 
                         // GetAll returns UIDs, which are then fetched one by one by UID. When the
-                        // mail is not kept on the server, each message is deleted right after it
-                        // has been downloaded.
-                        foreach (string uid in pop3.GetAll())
+                        // mail is not kept on the server, each message is marked for deletion
+                        // right after it has been downloaded; the server deletes it when the
+                        // session is closed.
+                        List<string> uids = pop3.GetAll();
+                        foreach (string uid in uids)
                         {
                             IMail email = builder.CreateFromEml(pop3.GetMessageByUID(uid));
 
@@ -325,9 +335,6 @@ namespace PrivaTix.Common.Helper
                             if (!account.LeaveMailOnServer)
                                 pop3.DeleteMessageByUID(uid);
                         }
-
-                        // Ends the session before files are written, as in the IMAP path.
-                        pop3.Close();
 
                         // emails in lokalen Speicher schreiben
 
@@ -351,6 +358,7 @@ namespace PrivaTix.Common.Helper
                             if (!File.Exists(Path.Combine(emailStoragePath, tempMessageId + ".eml")))
                             {
                                 var e = new EMail(email, account, EMailState.Unread);
+                                e.UID = uids[mails.IndexOf(email)];
                                 e.SourceListView = EMailListViewType.Received;
                                 e.CurrentListView = EMailListViewType.Received;
                                 this.SaveEMail(emailStoragePath, e);
@@ -378,6 +386,10 @@ namespace PrivaTix.Common.Helper
                                 finalOutputList.Add(descriptor);
                             }
                         }
+
+                        // Ends the session only after the files are written, so the messages
+                        // marked for deletion stay on the server when saving fails.
+                        pop3.Close();
                     }
                 }
                 
@@ -387,7 +399,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[GetEMailsFromPOP3] ", e.Message);
+                Logger.Error("[GetEMailsFromPOP3] " + e.Message);
 
                 #endregion
                 throw e;
@@ -396,7 +408,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[GetEMailsFromPOP3] ", e.Message);
+                Logger.Error("[GetEMailsFromPOP3] " + e.Message);
 
                 #endregion
                 throw e;
@@ -428,6 +440,8 @@ namespace PrivaTix.Common.Helper
 
                         if (supportsStartTLS)
                             pop3.STLS();
+                        else
+                            throw new ServerException("STARTTLS is not supported by the server");
                     }
                     else
                     {
@@ -446,7 +460,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[DeleteEMailFromPOP3] ", e.Message);
+                Logger.Error("[DeleteEMailFromPOP3] " + e.Message);
 
                 #endregion
                 throw e;
@@ -455,7 +469,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[DeleteEMailFromPOP3] ", e.Message);
+                Logger.Error("[DeleteEMailFromPOP3] " + e.Message);
 
                 #endregion
                 throw e;
@@ -494,6 +508,8 @@ namespace PrivaTix.Common.Helper
 
                         if (supportsStartTLS)
                             smtp.StartTLS();
+                        else
+                            throw new ServerException("STARTTLS is not supported by the server");
                     }
                     else
                     {
@@ -535,7 +551,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[SendEMail] ", e.Message);
+                Logger.Error("[SendEMail] " + e.Message);
 
                 #endregion
                 throw e;
@@ -544,7 +560,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[SendEMail] ", e.Message);
+                Logger.Error("[SendEMail] " + e.Message);
 
                 #endregion
                 throw e;
@@ -593,6 +609,8 @@ namespace PrivaTix.Common.Helper
 
                             if (supportsStartTLS)
                                 imap.StartTLS();
+                            else
+                                throw new ServerException("STARTTLS is not supported by the server");
                         }
                         else
                         {
@@ -639,6 +657,8 @@ namespace PrivaTix.Common.Helper
 
                             if (supportsStartTLS)
                                 pop3.STLS();
+                            else
+                                throw new ServerException("STARTTLS is not supported by the server");
                         }
                         else
                         {
@@ -660,7 +680,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[CheckEmailAcc] ", e.Message);
+                Logger.Error("[CheckEmailAcc] " + e.Message);
 
                 #endregion
 
@@ -670,7 +690,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[CheckEmailAcc] ", e.Message);
+                Logger.Error("[CheckEmailAcc] " + e.Message);
 
                 #endregion
                 throw e;
@@ -717,6 +737,8 @@ namespace PrivaTix.Common.Helper
 
                             if (supportsStartTLS)
                                 smtp.StartTLS();
+                            else
+                                throw new ServerException("STARTTLS is not supported by the server");
                         }
                         else
                         {
@@ -735,7 +757,7 @@ namespace PrivaTix.Common.Helper
             {
                 #region logging
 
-                Logger.Error("[CheckSmtp] ", e.Message);
+                Logger.Error("[CheckSmtp] " + e.Message);
 
                 
                 #endregion
@@ -749,7 +771,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[CheckSmtp] ", e.Message);
+                Logger.Error("[CheckSmtp] " + e.Message);
 
                 #endregion
                 throw e;
@@ -849,7 +871,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[SaveDraft] ", e.Message);
+                Logger.Error("[SaveDraft] " + e.Message);
 
                 #endregion
 
@@ -905,7 +927,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[CreateEMailData] ", e.Message);
+                Logger.Error("[CreateEMailData] " + e.Message);
 
                 #endregion
 
@@ -1032,7 +1054,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[LoadEMailsFromDevice] ", e.Message);
+                Logger.Error("[LoadEMailsFromDevice] " + e.Message);
 
                 #endregion
 
@@ -1172,7 +1194,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[LoadEMailsFromDevice] ", e.Message);
+                Logger.Error("[LoadEMailsFromDevice] " + e.Message);
 
                 #endregion
 
@@ -1209,7 +1231,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[DeleteEmail] ", e.Message);
+                Logger.Error("[DeleteEmail] " + e.Message);
 
                 #endregion
 
@@ -1253,7 +1275,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[DeleteEmailFromServer] ", e.Message);
+                Logger.Error("[DeleteEmailFromServer] " + e.Message);
 
                 #endregion
 
@@ -1285,7 +1307,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[SaveEMail] ", e.Message);
+                Logger.Error("[SaveEMail] " + e.Message);
 
                 #endregion
 
@@ -1307,7 +1329,8 @@ namespace PrivaTix.Common.Helper
 
                 EMail tempEMail = new EMail();
 
-                // Holds the raw, unsanitized MessageID, which is not the file name.
+                // Holds the server's UID of a fetched mail, else the raw, unsanitized MessageID,
+                // which is not the file name.
                 tempEMail.UID = (from attribute in xmlDoc.Root.Attributes()
                                  where attribute.Name == "UID"
                                  select attribute.Value).First();
@@ -1447,7 +1470,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[LoadEMailMetadata] ", e.Message);
+                Logger.Error("[LoadEMailMetadata] " + e.Message);
 
                 #endregion
 
@@ -1472,7 +1495,7 @@ namespace PrivaTix.Common.Helper
                 XDocument g = new XDocument(new XDeclaration("1.0", "UTF-16", "yes"),
                                                       new XElement("EMail"));
 
-                g.Root.Add(new XAttribute("UID", mail.EMailData.MessageID));
+                g.Root.Add(new XAttribute("UID", mail.UID ?? mail.EMailData.MessageID));
 
                 XElement subElementMetaInfo = new XElement("MetaInfo");    
                 subElementMetaInfo.Add(new XElement("EMailState", mail.EMailState));
@@ -1512,7 +1535,7 @@ namespace PrivaTix.Common.Helper
 
                 #region logging
 
-                Logger.Error("[SaveEMailMetaInfo] ", e.Message);
+                Logger.Error("[SaveEMailMetaInfo] " + e.Message);
 
                 #endregion
 

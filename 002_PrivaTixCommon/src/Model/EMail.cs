@@ -91,7 +91,7 @@ namespace PrivaTix.Common.Model
                 if (mRawMailData != value) 
                 { 
                     mRawMailData = value;
-                    RaisePropertyChanged("MailData");
+                    RaisePropertyChanged("EMailData");
                 }
             }
         }
@@ -241,7 +241,8 @@ namespace PrivaTix.Common.Model
         }
 
         public void SetEMailData(IMail data) {
-            UID = data.MessageID;
+            // A server UID read from the stored metadata stays.
+            UID = UID ?? data.MessageID;
             EMailData = data;
             Subject = data.Subject; 
             Sender = data.Sender; 
