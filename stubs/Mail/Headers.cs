@@ -83,20 +83,4 @@ namespace Limilabs.Mail.Headers
             return string.Join(" ", GetMailboxes());
         }
     }
-
-    /// <summary>
-    /// The addresses of a header; its string form, which PrivaTix reads aloud, lists the
-    /// mailboxes' addresses, comma separated.
-    /// </summary>
-    internal class MailAddressList : List<MailAddress>
-    {
-        public MailAddressList(IEnumerable<MailAddress> addresses) : base(addresses)
-        {
-        }
-
-        public override string ToString()
-        {
-            return string.Join(", ", this.SelectMany(a => a.GetMailboxes()).Select(m => m.Address));
-        }
-    }
 }

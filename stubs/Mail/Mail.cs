@@ -119,7 +119,7 @@ namespace Limilabs.Mail
 
         private static IList<MailAddress> Addresses(InternetAddressList list)
         {
-            return new MailAddressList(list.Select(MailAddress.From));
+            return list.Select(MailAddress.From).ToList();
         }
     }
 

@@ -55,7 +55,7 @@ namespace PrivaTix.Converters
                     {
                         // An address found in the address book uses that contact; any other
                         // address becomes a new contact holding only the address.
-                        if (UserData.AdressBook.GetContactForEMail(contact) != null)
+                        if (UserData.AdressBook.GetContactForEMail(mail) != null)
                         {
                             retValue.Add(UserData.AdressBook.GetContactForEMail(mail));
                         }

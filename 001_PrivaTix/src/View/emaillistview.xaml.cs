@@ -41,13 +41,13 @@ namespace PrivaTix.View
         private void dataGrid_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // i alternates between 0 and 1, so Tab jumps to btnBackToEMailMenu only when i is 1;
-            // at 0 it just counts the key.
+            // at 0 it just counts the Tab. Other keys are not counted.
             if ((e.Key == Key.Tab) && (i == 1))
             {
                 this.btnBackToEMailMenu.Focus();
                 i--;
             }
-            else
+            else if (e.Key == Key.Tab)
             {
                 i++;
             }

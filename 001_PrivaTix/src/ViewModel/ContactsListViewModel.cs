@@ -249,7 +249,7 @@ namespace PrivaTix.ViewModel
                             else
                             {
                                 MessageBox.Show(Translations["PrivaTix.ContactsListView.DlgNoContactSelected.Text"],
-                                    Translations["PrivaTix.ContactsListView.DlgNoContactSelected.Titel"], MessageBoxButton.OK, MessageBoxImage.Warning);
+                                    Translations["PrivaTix.ContactsListView.DlgNoContactSelected.Title"], MessageBoxButton.OK, MessageBoxImage.Warning);
                             }
                         }
 
@@ -332,6 +332,8 @@ namespace PrivaTix.ViewModel
                                     }
                                 }
                             }
+
+                            RaisePropertyChanged("HasData");
                         }
                     #endregion
                 #endregion

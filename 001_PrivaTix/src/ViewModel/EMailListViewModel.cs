@@ -104,7 +104,10 @@ namespace PrivaTix.ViewModel
 
         private void StartTimer()
         {
-            // Each call makes a new timer, so loading the screen twice leaves two timers polling.
+            // Each call makes a new timer; the one of an earlier load is stopped first, so loading
+            // the screen twice leaves one timer polling.
+            if (timer != null)
+                timer.Stop();
             timer = new DispatcherTimer();
             // 15 * 60 * 1000 = 900000 ms, so a check runs every fifteen minutes; a DispatcherTimer
             // ticks on the UI thread, so the mail check blocks the UI while it runs.

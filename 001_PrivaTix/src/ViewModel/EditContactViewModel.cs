@@ -294,8 +294,7 @@ namespace PrivaTix.ViewModel
                         UndoManager.Instance.Unregister(this.Contact);
                         Messenger.Instance.Send("cmdUpdateContactList");
 
-                        // Unlike the branch above, this branch has no read-e-mail case, so with an
-                        // e-mail parent it goes to the contacts menu.
+                        // The same return targets as the branch above.
                         if (IsParentListView)
                         {
                             Messenger.Instance.Send<ViewModelBase>(mParent, "cmdSetCurrentContent");
@@ -304,6 +303,12 @@ namespace PrivaTix.ViewModel
                                 Messenger.Instance.Send("cmdSetHeaderEditContact");
                             else
                                 Messenger.Instance.Send("cmdSetHeaderDeleteContact");
+                        }
+                        else if (IsParentReadEMailView)
+                        {
+                            Messenger.Instance.Send<ViewModelBase>(mParent, "cmdSetCurrentContent");
+
+                            Messenger.Instance.Send("cmdSetHeaderReadEMail");
                         }
                         else
                         {

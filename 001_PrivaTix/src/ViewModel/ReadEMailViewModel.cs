@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Runtime.InteropServices;
 using System.Speech.Synthesis;
 using System.Text;
@@ -148,6 +149,9 @@ namespace PrivaTix.ViewModel
 
         private void StartTimer()
         {
+            // A running timer is stopped before the next one replaces it.
+            if (timer != null)
+                timer.Stop();
             timer = new DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(1000);
             timer.Tick += new EventHandler(timer_Tick);
@@ -191,7 +195,7 @@ namespace PrivaTix.ViewModel
                 foreach (MimeData attachment in EMail.EMailData.Attachments)
                 {
                     string[] split = attachment.FileName.Split(new Char[] { '.' });
-                    if (split.Length > 1 && split[1].Equals("wav"))
+                    if (split.Length > 1 && split[split.Length - 1].Equals("wav", StringComparison.OrdinalIgnoreCase))
                     {
 
                         AudioMailisPlaying = false;
@@ -263,7 +267,7 @@ namespace PrivaTix.ViewModel
             foreach (MimeData attachment in EMail.EMailData.Attachments)
             {
                 split = attachment.FileName.Split(new Char[] { '.' });
-                if (split.Length > 1 && split[1].Equals("wav"))
+                if (split.Length > 1 && split[split.Length - 1].Equals("wav", StringComparison.OrdinalIgnoreCase))
                 {
 
                     attachment.Save(Path.Combine(UserDataStorageHelper.GetReceivedAudioEMailPath(), attachment.SafeFileName));
@@ -305,6 +309,9 @@ namespace PrivaTix.ViewModel
             }
 
 
+            // The synthesizer of the mail read before is released.
+            if (speaker != null)
+                speaker.Dispose();
             speaker = new SpeechSynthesizer();
             speaker.SetOutputToDefaultAudioDevice();
             speaker.Rate = Convert.ToInt32(userSettings.Rate);
@@ -677,9 +684,10 @@ namespace PrivaTix.ViewModel
                         {
                             sfd.FileName = attachment.FileName;
                             sfd.AddExtension = true;
-                            string[] split = attachment.FileName.Split(new Char[] { '.' });
-                            sfd.DefaultExt = split[1];
-                            sfd.Filter = split[1] + " Dateien (*." + split[1] + "*)|*." + split[1] + "*";
+                            // A name without a dot has no extension, and the filter then shows all files.
+                            string extension = Path.GetExtension(attachment.FileName).TrimStart('.');
+                            sfd.DefaultExt = extension;
+                            sfd.Filter = extension + " Dateien (*." + extension + "*)|*." + extension + "*";
                             if (sfd.ShowDialog() == DialogResult.OK)
                             {
                                 attachment.Save(sfd.FileName);
@@ -751,7 +759,7 @@ namespace PrivaTix.ViewModel
             {
                 EMail =
                 {
-                    Attachments = EMail.Attachments,
+                    Attachments = new List<string>(EMail.Attachments),
                     Subject = exbuildmail.Subject,
                     EMailData = exbuildmail,
                     Content = exbuildmail.HtmlData.Text,
@@ -978,6 +986,7 @@ namespace PrivaTix.ViewModel
                 if ((speaker.State == SynthesizerState.Speaking) || (speaker.State == SynthesizerState.Paused))
                 {
                     speaker.SpeakAsyncCancelAll();
+                    speaker.Dispose();
                     speaker = new SpeechSynthesizer();
                     speaker.SetOutputToDefaultAudioDevice();
                     speaker.Rate = Convert.ToInt32(userSettings.Rate);
@@ -1002,7 +1011,7 @@ namespace PrivaTix.ViewModel
                     foreach (MimeData attachment in EMail.EMailData.Attachments)
                     {
                         string[] split = attachment.FileName.Split(new Char[] { '.' });
-                        if (split.Length > 1 && split[1].Equals("wav"))
+                        if (split.Length > 1 && split[split.Length - 1].Equals("wav", StringComparison.OrdinalIgnoreCase))
                         {
 
                             AudioMailisPlaying = false;
@@ -1108,7 +1117,7 @@ namespace PrivaTix.ViewModel
             isPaused = false;
             RaisePropertyChanged("Vorlesen_started");
             RaisePropertyChanged("Vorlesen_stopped");
-            string emp_sender = "Die Empfänger der Email sind: " + EMail.EMailData.To;
+            string emp_sender = "Die Empfänger der Email sind: " + string.Join(", ", EMail.Recipients.Select(c => c.EMail));
             speaker.SpeakAsync(emp_sender);
 
 
@@ -1141,13 +1150,13 @@ namespace PrivaTix.ViewModel
         }
         private string getPrintInsertText()
         {
-            string htmlPrintContent = "<strong>" + Translations["PrivaTix.WriteEMailView.LblEMailFrom.Text"] + "</strong> " + EMail.Sender.Address + "<br/>";
+            string htmlPrintContent = "<strong>" + Translations["PrivaTix.WriteEMailView.LblEMailFrom.Text"] + "</strong> " + WebUtility.HtmlEncode(EMail.Sender.Address) + "<br/>";
 
             htmlPrintContent += "<strong>" + Translations["PrivaTix.ReadEMailView.LblEMailTo.Text"] + "</strong> ";
             for (int i = 0; i < EMail.Recipients.Count; i++)
             {
                 Contact contact = EMail.Recipients[i];
-                htmlPrintContent += contact.EMail;
+                htmlPrintContent += WebUtility.HtmlEncode(contact.EMail);
                 if (i + 1 < EMail.Recipients.Count)
                 {
                     htmlPrintContent += ", ";
@@ -1155,7 +1164,7 @@ namespace PrivaTix.ViewModel
             }
             htmlPrintContent += "<br/>";
 
-            htmlPrintContent += "<strong>" + Translations["PrivaTix.EMailListView.HeaderSubject.Text"] + ":</strong> " + EMail.Subject + "<br/>";
+            htmlPrintContent += "<strong>" + Translations["PrivaTix.EMailListView.HeaderSubject.Text"] + ":</strong> " + WebUtility.HtmlEncode(EMail.Subject) + "<br/>";
             htmlPrintContent += "<strong>" + Translations["PrivaTix.ReadEMailView.LblSentDate.Text"] + ":</strong> " + EMail.Date + "<br/><br/>";
             htmlPrintContent += "<strong>" + Translations["PrivaTix.Common.Content.Text"] + ":</strong> <br/><hr/><br/>";
 
@@ -1164,7 +1173,7 @@ namespace PrivaTix.ViewModel
 
         private string InsertTextPrintContent(string content)
         {
-            return content.Insert(0, getPrintInsertText());
+            return WebUtility.HtmlEncode(content).Insert(0, getPrintInsertText());
 
         }
 

@@ -124,9 +124,9 @@ namespace PrivaTix.ViewModel
         {
             get
             {
-                // A new view over the outgoing accounts is built on every read; Exchange accounts
-                // are not included in it.
-                return new CollectionView(mAccounts);
+                // A new view over the outgoing accounts, Exchange accounts included, is built on
+                // every read.
+                return new CollectionView(mAccounts.Concat(mAccounts2).ToList());
             }
         }
 
@@ -216,10 +216,8 @@ namespace PrivaTix.ViewModel
                 }
                 else
                 {
-                    // With no account chosen, the first outgoing account is preselected. The list
-                    // view only holds the OUT accounts, so when only Exchange accounts exist
-                    // GetItemAt(0) is called on an empty view. HasChanges is reset so this default
-                    // alone does not trigger the save-as-draft question.
+                    // With no account chosen, the first outgoing account is preselected. HasChanges
+                    // is reset so this default alone does not trigger the save-as-draft question.
                     if (EMail.EMailAccount == null && (mAccounts.Count > 0) | (mAccounts2.Count > 0))
                     {
                         EMail.EMailAccount = EMailAccounts.GetItemAt(0) as EMailAccount;
@@ -340,6 +338,7 @@ namespace PrivaTix.ViewModel
             if (error != 0)
             {
                 MessageBox.Show("Leider kein Aufnahmegerät verfügbar", "Fehler", MessageBoxButton.OK, MessageBoxImage.Stop);
+                mciSendString("close Som", null, 0, 0);
                 return;
             }
             else
@@ -417,9 +416,10 @@ namespace PrivaTix.ViewModel
             // shows a readable name; both point to the same file.
             test2.Text = System.IO.Path.Combine(UserDataStorageHelper.GetSentAudioEMailPath(), dName);
             FileInfo file = new FileInfo(System.IO.Path.Combine(UserDataStorageHelper.GetSentAudioEMailPath(), dName));
-            // A WAV file with only its 44-byte header holds no audio, so a file of that size or
-            // smaller means nothing was recorded; it is deleted and not attached.
-            if (file.Length <= 44)
+            // A missing file means saving failed, and a WAV file with only its 44-byte header
+            // holds no audio, so a file of that size or smaller means nothing was recorded; it is
+            // deleted and not attached.
+            if (!file.Exists || file.Length <= 44)
             {
                 MessageBox.Show("Fehler beim aufnehmen. Bitte erneut probieren.", "Fehler", MessageBoxButton.OK, MessageBoxImage.Stop);
                 file.Delete();
@@ -552,17 +552,21 @@ namespace PrivaTix.ViewModel
                     MailHelper m = new MailHelper();
 
                     // A saved draft (MailHelper.SaveDraft marks it Draft) is removed from the draft
-                    // folder before sending, so it does not remain as a draft. If sending then
-                    // fails, the draft file is already gone.
-                    if (EMail.SourceListView == EMailListViewType.Draft && EMail.EMailState == EMailState.Draft)
+                    // folder once it has been sent, so it does not remain as a draft; if sending
+                    // fails, it stays. Sending replaces the mail's data and state, so the draft is
+                    // told apart, and its data kept, before.
+                    bool isDraft = EMail.SourceListView == EMailListViewType.Draft && EMail.EMailState == EMailState.Draft;
+                    EMail draft = new EMail { EMailData = EMail.EMailData };
+
+                    m.SendEMail(EMail);
+
+                    if (isDraft)
                     {
                         // The draft folder is keyed by account type and by incoming server, port
                         // and user name, for example "imap.example_143_user", as SaveDraft stores it.
                         string path = IOPath.Combine(IOPath.Combine(UserDataStorageHelper.GetDraftEMailPath(), EMail.EMailAccount.AccountType.ToString()), EMail.EMailAccount.ServerName + "_" + EMail.EMailAccount.Port + "_" + EMail.EMailAccount.UserName);
-                        m.DeleteEmail(path, EMail);
+                        m.DeleteEmail(path, draft);
                     }
-
-                    m.SendEMail(EMail);
 
                     MessageBox.Show(Translations["PrivaTix.WriteEMailView.EMailSentDlg.Text"], Translations["PrivaTix.WriteEMailView.EMailSentDlg.Title"], MessageBoxButton.OK, MessageBoxImage.Information);
 
