@@ -8,15 +8,14 @@ namespace PrivaTix.Configuration.Translations
     public class TranslationListItem : ModelBase
     {
         /// <summary>
-        /// Setting Translation here sets HasChanges; it is false only while the constructor leaves
-        /// all four values null.
+        /// The translation text is set through its field, so a new row has no changes.
         /// </summary>
         public TranslationListItem(string key, string description, string language, string translation)
         {
             Key = key;
             Description = description;
             Language = language;
-            Translation = translation;
+            mTranslation = translation;
         }
 
         #region Fields
@@ -110,9 +109,7 @@ namespace PrivaTix.Configuration.Translations
                 if (mTranslation != value)
                 {
                     mTranslation = value;
-                    // The field is set directly, so no change notification for HasChanges is
-                    // raised; bindings to HasChanges only update when the property setter is used.
-                    this.mHasChanges = true;
+                    this.HasChanges = true;
                     this.RaisePropertyChanged("Translation");
                 }
             }

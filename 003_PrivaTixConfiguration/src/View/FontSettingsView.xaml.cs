@@ -25,10 +25,10 @@ namespace PrivaTix.Configuration.View
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.ColorDialog color = new System.Windows.Forms.ColorDialog();
-            color.ShowDialog();
             // Color.Name gives a known colour's name, or the ARGB value in hex for a custom
-            // colour.
-            selected_color = color.Color.Name;
+            // colour; a cancelled dialog keeps the colour chosen before.
+            if (color.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                selected_color = color.Color.Name;
         }
     }
 }

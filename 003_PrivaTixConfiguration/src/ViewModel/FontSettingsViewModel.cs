@@ -473,9 +473,9 @@ namespace PrivaTix.Configuration.ViewModel
 
         private void ColorChanged()
         {
-            // The dialog result is ignored, so cancelling still stores the dialog's current
-            // colour.
-            mcolordialog.ShowDialog();
+            // Only a confirmed dialog stores its colour; cancelling keeps the setting.
+            if (mcolordialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                return;
             mUserSettings.ColorRead = GetHTMLColor(mcolordialog);
             // The notified names do not match a property in this class; bindings must listen for
             // them elsewhere.
@@ -484,7 +484,8 @@ namespace PrivaTix.Configuration.ViewModel
 
         private void BorderColor()
         {
-            mcolordialog.ShowDialog();
+            if (mcolordialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                return;
             mUserSettings.BorderColor = GetHTMLColor(mcolordialog);
             // Notifies the same name as the manage colour change.
             RaisePropertyChanged("CurrentSelectColorManage");
@@ -492,14 +493,16 @@ namespace PrivaTix.Configuration.ViewModel
 
         private void ColorChangedWrite()
         {
-            mcolordialog.ShowDialog();
+            if (mcolordialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                return;
             mUserSettings.ColorWrite = GetHTMLColor(mcolordialog);
             RaisePropertyChanged("CurrentSelectColorWrite");
         }
 
         private void ColorChangedManage()
         {
-            mcolordialog.ShowDialog();
+            if (mcolordialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+                return;
             mUserSettings.ColorManage = GetHTMLColor(mcolordialog);
             RaisePropertyChanged("CurrentSelectColorManage");
         }
@@ -554,15 +557,10 @@ namespace PrivaTix.Configuration.ViewModel
 
         private void LoadUserSettings()
         {
-            // After loading, the selection properties are reassigned so their setters raise change
-            // notifications for the combo boxes.
+            // After loading, the bindings are told that every property changed (an empty name), so
+            // the combo boxes and the other controls show the loaded values.
             this.mUserSettings.LoadUserSettings();   
-            this.CurrentSelectedFontFamily = UserSettings.FontFamily;
-            this.CurrentSelectedFontSize = UserSettings.FontSize;
-            this.CurrentSelectedLanguage = this.UserSettings.Language.ToString();
-            this.CurrenctSelectedBorderSize = this.UserSettings.BorderSize;
-            // Other bound values only refresh through this notification for the whole UserSettings
-            // object.
+            this.RaisePropertyChanged(string.Empty);
             this.RaisePropertyChanged("UserSettings");
         }
 

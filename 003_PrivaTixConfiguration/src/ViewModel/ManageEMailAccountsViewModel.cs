@@ -29,9 +29,7 @@ namespace PrivaTix.Configuration.ViewModel {
         private ObservableCollection<EditEMailAccountViewModel> mEMailAccountList;
         public ObservableCollection<EditEMailAccountViewModel> EMailAccountList {
             get {
-                // Creating the collection loads the accounts on first read; LoadEMailAccounts
-                // clears mEMailAccountList directly, so this getter must run before any reload
-                // message arrives.
+                // Creating the collection loads the accounts on first read.
                 if (mEMailAccountList == null) {
                     mEMailAccountList = new ObservableCollection<EditEMailAccountViewModel>();
                     LoadEMailAccounts();
@@ -166,8 +164,12 @@ namespace PrivaTix.Configuration.ViewModel {
         /// </summary>
         public void LoadEMailAccounts() {
             // Cleared first so that a failed load leaves an empty list rather than stale entries;
-            // the selection field itself is not reset.
+            // the selection is reset too, since the list is refilled with new view models.
+            if (mEMailAccountList == null) {
+                mEMailAccountList = new ObservableCollection<EditEMailAccountViewModel>();
+            }
             mEMailAccountList.Clear();
+            CurrentSelectedEMailAccount = null;
             if (mEMailAccountConfig != null && mEMailAccountConfig.LoadEMailAccountConfig()) {
                 List<EMailAccount> accounts = mEMailAccountConfig.EMailAccounts;
                 foreach (EMailAccount item in accounts) {

@@ -214,9 +214,10 @@ namespace PrivaTix.Configuration.ViewModel
         {
             this.mSymbolsEdit.LoadSymbols();
             // The old collection is cleared and then replaced with a new one; only the SymbolItems
-            // getter picks up the new instance.
+            // getter picks up the new instance. The selection of the old items is dropped.
             this.mSymbolList.Clear();
             this.mSymbolList = new ObservableCollection<SymbolListItem>(this.mSymbolsEdit.SymbolList);
+            this.CurrentSelectedSymbol = null;
 
             this.RaisePropertyChanged("SymbolItems");
         }
