@@ -81,8 +81,9 @@ namespace PrivaTix.Mvvm.Commanding
 		    }
 		    catch (Exception exception)
 		    {
-
+		        // A command without an action is refused: the error is logged and passed on.
 		        logger.Fatal(exception.Message);
+		        throw;
 		    }
 
 		}

@@ -38,7 +38,9 @@ namespace PrivaTix.Mvvm.Commanding
       }
       catch (Exception ex)
       {
+        // A command without an action is refused: the error is logged and passed on.
         logger.Fatal(ex.Message);
+        throw;
       }
     }
     #endregion
