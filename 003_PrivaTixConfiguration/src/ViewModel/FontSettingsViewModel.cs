@@ -561,7 +561,6 @@ namespace PrivaTix.Configuration.ViewModel
             // the combo boxes and the other controls show the loaded values.
             this.mUserSettings.LoadUserSettings();   
             this.RaisePropertyChanged(string.Empty);
-            this.RaisePropertyChanged("UserSettings");
         }
 
 

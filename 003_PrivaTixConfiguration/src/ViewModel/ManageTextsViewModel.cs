@@ -188,10 +188,9 @@ namespace PrivaTix.Configuration.ViewModel
                     translation = trans.Texts[pair];
 
                     // One row per key and language: a key with three languages gives three rows.
+                    // A new row counts as unchanged, so ShowUserSettingsMenu reacts only to later
+                    // edits.
                     item = new TranslationListItem(key, desc, language, translation);
-                    // Freshly loaded rows count as unchanged, so ShowUserSettingsMenu reacts only
-                    // to later edits.
-                    item.HasChanges = false;
 
                     this.mTranslationList.Add(item);
                 }
