@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using PrivaTix.Mvvm.Commanding;
-using PrivaTix.Mvvm.Messaging;
 using PrivaTix.Mvvm.Model;
 namespace PrivaTix.Mvvm.Translations {
     /// <summary>
