@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using NLog;
 using NLog.Targets;
 using PrivaTix.Mvvm.Commanding;
