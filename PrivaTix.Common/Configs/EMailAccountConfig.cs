@@ -1,17 +1,11 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml.Linq;
 using System.IO;
-using System.IO.Compression;
 
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;
-
-using System.Windows;
-
-using NLog;
 
 namespace PrivaTix.Common.Configs
 {

@@ -1,19 +1,12 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Windows;
 using PrivaTix.Mvvm.Model;
 
 using PrivaTix.Common.Helper;
 
 using Limilabs.Mail.Headers;
 using Limilabs.Mail;
-using Limilabs.Client.SMTP;
-using Limilabs.Client.IMAP;
-using Limilabs.Client.POP3;
-using Limilabs.Mail.MIME;
-
-using NLog;
 
 namespace PrivaTix.Common.Model
 {
