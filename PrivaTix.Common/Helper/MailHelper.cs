@@ -155,10 +155,10 @@ namespace PrivaTix.Common.Helper
                             // this means the other members are left out.
                             foreach (MailAddress to in e.EMailData.To)
                             {
-                                String to2 = to.GetMailboxes()[0].Address;
-                                Contact to3 = new Contact();
-                                to3.EMail = to2;
-                                liste.Add(to3);
+                                String address = to.GetMailboxes()[0].Address;
+                                Contact recipient = new Contact();
+                                recipient.EMail = address;
+                                liste.Add(recipient);
                             }
                             descriptor.Recipients = liste;
                             descriptor.Subject = e.Subject;
@@ -372,10 +372,10 @@ namespace PrivaTix.Common.Helper
                                 var liste = new List<Contact>();
                                 foreach (MailAddress to in e.EMailData.To)
                                 {
-                                    String to2 = to.GetMailboxes()[0].Address;
-                                    Contact to3 = new Contact();
-                                    to3.EMail = to2;
-                                    liste.Add(to3);
+                                    String address = to.GetMailboxes()[0].Address;
+                                    Contact recipient = new Contact();
+                                    recipient.EMail = address;
+                                    liste.Add(recipient);
                                 }
                                 descriptor.Recipients = liste;
                                 descriptor.Subject = e.Subject;
@@ -1449,9 +1449,9 @@ namespace PrivaTix.Common.Helper
                 {
                     if(item != "")
                     {
-                        Contact to3 = new Contact();
-                        to3.EMail = item;
-                        tempEMail.Recipients.Add(to3);
+                        Contact recipient = new Contact();
+                        recipient.EMail = item;
+                        tempEMail.Recipients.Add(recipient);
                     }
                 }
 
@@ -1492,10 +1492,10 @@ namespace PrivaTix.Common.Helper
                 string fileLocation = Path.Combine(directory, messageId + ".emlMetaInfo");
 
                 // The declaration says UTF-16, but Save(path) picks the file encoding itself.
-                XDocument g = new XDocument(new XDeclaration("1.0", "UTF-16", "yes"),
+                XDocument xmlDoc = new XDocument(new XDeclaration("1.0", "UTF-16", "yes"),
                                                       new XElement("EMail"));
 
-                g.Root.Add(new XAttribute("UID", mail.UID ?? mail.EMailData.MessageID));
+                xmlDoc.Root.Add(new XAttribute("UID", mail.UID ?? mail.EMailData.MessageID));
 
                 XElement subElementMetaInfo = new XElement("MetaInfo");    
                 subElementMetaInfo.Add(new XElement("EMailState", mail.EMailState));
@@ -1526,9 +1526,9 @@ namespace PrivaTix.Common.Helper
                 subElementEMailAccount.Add(new XAttribute("UserName", mail.EMailAccount.UserName));
                 subElementMetaInfo.Add(subElementEMailAccount);
 
-                g.Root.Add(subElementMetaInfo);
+                xmlDoc.Root.Add(subElementMetaInfo);
 
-                g.Save(fileLocation);
+                xmlDoc.Save(fileLocation);
             }
             catch (Exception e)
             {
