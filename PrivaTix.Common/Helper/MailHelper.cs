@@ -70,8 +70,6 @@ namespace PrivaTix.Common.Helper
             // disk failure.
             try
             {
-                List<EMail> localEmailDTOs = new List<EMail>();
-
                 List<EMailListDescriptor> finalOutputList = new List<EMailListDescriptor>();
 
                 using (Imap imap = new Imap())
@@ -281,8 +279,6 @@ namespace PrivaTix.Common.Helper
             // not POP3, no connection is made and an empty list is returned.
             try
             {
-                List<EMail> localEmailDTOs = new List<EMail>();
-
                 List<EMailListDescriptor> finalOutputList = new List<EMailListDescriptor>();
 
                 if (account.AccountType == EMailAccountType.Pop3)
@@ -966,8 +962,6 @@ namespace PrivaTix.Common.Helper
                 }
 
                 List<EMailListDescriptor> finalOutputList = new List<EMailListDescriptor>();
-
-                MailBuilder emailBuilder = new MailBuilder();
 
                 if (accounts.Count > 0)
                 {
