@@ -530,7 +530,7 @@ namespace PrivaTix.Common.Helper
 
                     // pro Account einen Ordner erstellen
 
-                    string emailStoragePath = Path.Combine(new String[] { UserDataStorageHelper.GetSentEMailPath() });
+                    string emailStoragePath = UserDataStorageHelper.GetSentEMailPath();
 
                     string emailStorageAccountPath = Path.Combine(emailStoragePath,
                                             eMail.EMailAccount.OutServerName + "_" + eMail.EMailAccount.OutPort + "_" + eMail.EMailAccount.UserName);
