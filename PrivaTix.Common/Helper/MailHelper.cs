@@ -842,9 +842,7 @@ namespace PrivaTix.Common.Helper
                 // The content is used as the HTML body, so line breaks are turned into <br> to
                 // keep them. This changes eMail.Content itself, so saving the same draft twice
                 // turns any "\r\n" added since the first save as well.
-                String newContent = eMail.Content.Replace("\r\n", "<br>");
-
-                eMail.Content = newContent;
+                eMail.Content = eMail.Content.Replace("\r\n", "<br>");
 
                 eMail.EMailData = this.CreateEMailData(eMail);
                 // Marked as unchanged only after the data has been rebuilt. If a later step
