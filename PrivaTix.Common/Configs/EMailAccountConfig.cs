@@ -58,7 +58,7 @@ namespace PrivaTix.Common.Configs
                 Directory.CreateDirectory(mPath);
             }
             
-            doc.Save(Path.Combine(Path.Combine(mPath, "EMailAccount.config")));
+            doc.Save(Path.Combine(mPath, "EMailAccount.config"));
             return doc;
         }
 
