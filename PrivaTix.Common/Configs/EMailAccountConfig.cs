@@ -95,7 +95,6 @@ namespace PrivaTix.Common.Configs
                         mailaccount.OutPort = int.Parse(account.Element("OutPort").Value);
                         mailaccount.UserName = account.Element("UserName").Value;
                         mailaccount.Password = CryptoHelper.DecryptString(account.Element("Password").Value, ("PrivaTix" + Environment.UserName + "<KEY_PLACEHOLDER>" + Environment.MachineName).GetHashCode().ToString());
-                        mailaccount.OutServerName = account.Element("OutServerName").Value;
 
                         switch (account.Element("AccountType").Value) {
                             case "IMAP":
