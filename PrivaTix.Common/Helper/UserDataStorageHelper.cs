@@ -215,31 +215,31 @@ namespace PrivaTix.Common.Helper
 
         public static string GetUserSettingsPath()
         {
-            string accountPath = string.Empty;
+            string userSettingsPath = string.Empty;
 
             // UserSettings.config lives here; the Accounts folder is a child of the same folder.
-            accountPath = Path.Combine(GetUserAppDataPath(), @"UserConfig");
+            userSettingsPath = Path.Combine(GetUserAppDataPath(), @"UserConfig");
 
-            if (!Directory.Exists(accountPath))
+            if (!Directory.Exists(userSettingsPath))
             {
-                Directory.CreateDirectory(accountPath);
+                Directory.CreateDirectory(userSettingsPath);
             }
-            return accountPath;
+            return userSettingsPath;
 
         }
         public static string GetTempPath()
         {
-            string accountPath = string.Empty;
+            string tempPath = string.Empty;
 
-            accountPath = Path.Combine(GetUserAppDataPath(), @"Temp");
+            tempPath = Path.Combine(GetUserAppDataPath(), @"Temp");
 
-            if (!Directory.Exists(accountPath))
+            if (!Directory.Exists(tempPath))
             {
-                Directory.CreateDirectory(accountPath);
+                Directory.CreateDirectory(tempPath);
             }
 
 
-            return accountPath;
+            return tempPath;
         }
     }
 }
