@@ -204,18 +204,18 @@ namespace PrivaTix.Common
 
         public string PrintAdressBook()
         {
-            string xml = "";
+            string text = "";
 
             foreach (Contact contact in Contacts)
             {
                 // Each contact gives one line in the form "First Last/mail [picture path]".
-                xml = xml + contact.FirstName + " " + contact.LastName + "/" +
+                text = text + contact.FirstName + " " + contact.LastName + "/" +
                          contact.EMail + " [" + contact.ImageFilePath + "]";
 
-                xml = xml + System.Environment.NewLine;
+                text = text + System.Environment.NewLine;
             }
 
-            return xml;
+            return text;
         }
 
         /// <summary>
