@@ -18,8 +18,7 @@ namespace PrivaTix.Common.Helper
             CryptoStream cs = new CryptoStream(ms, alg.CreateEncryptor(), CryptoStreamMode.Write);
             cs.Write(clearText, 0, clearText.Length);
             cs.Close();
-            byte[] cipherData = ms.ToArray();
-            return cipherData;
+            return ms.ToArray();
         }
 
         public static string EncryptString(string clearText, string Password)
@@ -39,8 +38,7 @@ namespace PrivaTix.Common.Helper
             CryptoStream cs = new CryptoStream(ms, alg.CreateDecryptor(), CryptoStreamMode.Write);
             cs.Write(cipherData, 0, cipherData.Length);
             cs.Close();
-            byte[] decryptedData = ms.ToArray();
-            return decryptedData;
+            return ms.ToArray();
         }
 
         public static string DecryptString(string cipherText, string Password)
