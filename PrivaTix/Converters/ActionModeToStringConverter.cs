@@ -1,4 +1,3 @@
-using PrivaTix.Common.Helper;
 using PrivaTix.ViewModel;
 using System;
 using System.Globalization;

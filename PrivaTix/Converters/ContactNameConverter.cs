@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Data;
 using PrivaTix.Common.Model;
-using PrivaTix.Common.Helper;
 
 namespace PrivaTix.Converters
 {

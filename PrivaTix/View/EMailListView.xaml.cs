@@ -3,8 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Animation;
 using PrivaTix.ViewModel;
 
 

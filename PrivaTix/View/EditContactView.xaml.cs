@@ -1,15 +1,6 @@
 #region Using Directives
 
-using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Animation;
-using PrivaTix.ViewModel;
-using Microsoft.Win32;
-using System.Speech.Synthesis;
-using System.Net.Mail;
-using System.Speech.Recognition;
-using System.Windows.Threading;
 
 #endregion
 

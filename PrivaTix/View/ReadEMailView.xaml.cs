@@ -4,15 +4,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
-using System.Windows.Media.Effects;
-using System.Windows.Media.Animation;
 using PrivaTix.ViewModel;
-using Microsoft.Win32;
-using System.Speech.Synthesis;
-using System.Net.Mail;
-using System.Speech.Recognition;
-using System.Windows.Threading;
-using System.ComponentModel;
 
 #endregion
 

@@ -11,11 +11,6 @@ using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.ViewModel;
 using PrivaTix.Mvvm.Messaging;
 using PrivaTix.Common.Model;
-using PrivaTix.Common.Exceptions;
-
-using PrivaTix.Common.Helper;
-
-using PrivaTix.Common.Configs;
 
 namespace PrivaTix.ViewModel
 {

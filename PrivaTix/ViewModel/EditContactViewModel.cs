@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 using System.Windows;
 using System.Windows.Input;
@@ -12,7 +11,6 @@ using PrivaTix.Mvvm.Undo;
 using PrivaTix.Mvvm.ViewModel;
 using PrivaTix.Mvvm.Messaging;
 
-using PrivaTix.Common;
 using PrivaTix.Common.Model;
 using PrivaTix.Common.Configs;
 using PrivaTix.Common.Exceptions;

@@ -1,4 +1,3 @@
-using PrivaTix.Common;
 using PrivaTix.Common.Configs;
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;

@@ -1,11 +1,8 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows;
 using System.Windows.Data;
 using System.Collections.ObjectModel;
 using PrivaTix.Common.Model;
-using PrivaTix.Common.Helper;
 using PrivaTix.Mvvm.Commanding;
 using System.Windows.Input;
 using PrivaTix.Mvvm.Messaging;
