@@ -17,7 +17,7 @@ namespace PrivaTix.Converters
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            EMailState eMailState = (EMailState)Enum.Parse(typeof(EMailState), value.ToString()); ;
+            EMailState eMailState = (EMailState)Enum.Parse(typeof(EMailState), value.ToString());
             string retValue = string.Empty;
             switch (eMailState)
             {

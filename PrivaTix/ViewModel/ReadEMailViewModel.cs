@@ -943,7 +943,7 @@ namespace PrivaTix.ViewModel
             {
 
                 HtmlToText ht = new HtmlToText();
-                speaker.Rate = Convert.ToInt32(userSettings.Rate); ;
+                speaker.Rate = Convert.ToInt32(userSettings.Rate);
                 string sender = "";
                 if (EMail.Sender.Name != "")
                 {
@@ -951,7 +951,7 @@ namespace PrivaTix.ViewModel
                 }
                 else
                 {
-                    sender = EMail.Sender.Address; ;
+                    sender = EMail.Sender.Address;
                 }
                 string date_sender = "Der Absender der Email ist " + sender + ". Das Email wurde um " + EMail.Date + "empfangen.";
                 speaker.SpeakAsync(date_sender);
