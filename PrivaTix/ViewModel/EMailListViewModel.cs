@@ -223,7 +223,7 @@ namespace PrivaTix.ViewModel
                 if (cmdEMailSelected == null)
                     cmdEMailSelected = new RelayCommand<EMailListDescriptor>((parameter) =>
                     {
-                        CurrentSelectedEMail = parameter as EMailListDescriptor;
+                        CurrentSelectedEMail = parameter;
                     }
                     );
 

@@ -237,7 +237,7 @@ namespace PrivaTix.ViewModel
                     cmdAttachmentSelected = new RelayCommand<BoolStringValue>(
                         parameter =>
                         {
-                            BoolStringValue a = parameter as BoolStringValue;
+                            BoolStringValue a = parameter;
                             // Only an entry that belongs to this list is toggled; other parameters
                             // are ignored.
                             if (mAttachments.Contains(a))
