@@ -754,7 +754,7 @@ namespace PrivaTix.ViewModel
                 exbuildmail = expreplyBuilder.Create();
 
             }
-            WriteEMailViewModel writeEMailViewModel = new WriteEMailViewModel
+            return new WriteEMailViewModel
             {
                 EMail =
                 {
@@ -769,7 +769,6 @@ namespace PrivaTix.ViewModel
                 Parent = this
 
             };
-            return writeEMailViewModel;
         }
 
         public void ReplyToEMail()
@@ -955,10 +954,8 @@ namespace PrivaTix.ViewModel
                 }
                 string date_sender = "Der Absender der Email ist " + sender + ". Das Email wurde um " + EMail.Date + "empfangen.";
                 speaker.SpeakAsync(date_sender);
-                string subject = EMail.Subject;
-                speaker.SpeakAsync("Der Betreff der Nachricht ist " + subject + " Die gesendete Nachricht ist");
-                String result = ht.Convert(EMail.Content);
-                speaker.SpeakAsync(result);
+                speaker.SpeakAsync("Der Betreff der Nachricht ist " + EMail.Subject + " Die gesendete Nachricht ist");
+                speaker.SpeakAsync(ht.Convert(EMail.Content));
                 isPlaying = true;
                 isPaused = false;
                 RaisePropertyChanged("Vorlesen_started");
