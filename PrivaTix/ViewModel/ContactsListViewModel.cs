@@ -268,9 +268,9 @@ namespace PrivaTix.ViewModel
                                         UserData.AdressBook.DeleteContact(CurrentSelectedContact.Contact);
                                     }
                                         // Sollte er Kontakt nicht in der UserData enthalten sein, ist ein Fehler aufgetretten
-                                    catch (Exception idx)
+                                    catch (Exception ex)
                                     {
-                                        this.Logger.Error("[DeleteContact] " + idx.Message);
+                                        this.Logger.Error("[DeleteContact] " + ex.Message);
                                         MessageBox.Show(Translations["PrivaTix.ContactsListView.DlgDeleteContactError.Text"],
                                             Translations["PrivaTix.ContactsListView.DlgDeleteContactError.Title"],
                                             MessageBoxButton.OK, MessageBoxImage.Error);

@@ -374,24 +374,24 @@ namespace PrivaTix.ViewModel
                         }
                     }
                     // Wenn die Eigenschaft einer eMail Adresse ungültig ist
-                    catch (EMailAddressNotValidException idx)
+                    catch (EMailAddressNotValidException ex)
                     {
                         // The exception message is placed into the translated text, so that text
                         // needs a format placeholder for it.
-                        MessageBox.Show(string.Format(Translations["PrivaTix.Exceptions.EMailAddressNotValidException.Text"], idx.Message), Translations["PrivaTix.Exceptions.EMailAddressNotValidException.Title"], MessageBoxButton.OK, MessageBoxImage.Asterisk); 
-                        Logger.Warn("[SaveContact] Invalid E-Mail: " + idx.Message);
+                        MessageBox.Show(string.Format(Translations["PrivaTix.Exceptions.EMailAddressNotValidException.Text"], ex.Message), Translations["PrivaTix.Exceptions.EMailAddressNotValidException.Title"], MessageBoxButton.OK, MessageBoxImage.Asterisk); 
+                        Logger.Warn("[SaveContact] Invalid E-Mail: " + ex.Message);
                     }
                     // Wenn der Kontakt ungültig ist
-                    catch (ContactNotValidException idx)
+                    catch (ContactNotValidException ex)
                     {
                         MessageBox.Show(Translations["PrivaTix.Exceptions.ContactNotValidException.Text"], Translations["PrivaTix.Exceptions.ContactNotValidException.Title"], MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                        Logger.Warn("[SaveContact] Invalid First or Lastname" + idx.Message);
+                        Logger.Warn("[SaveContact] Invalid First or Lastname" + ex.Message);
                     }
                     // Wenn der Kontakt bereits in Ordnung vorhanden ist
-                    catch (ContactEmailNotValidException idx)
+                    catch (ContactEmailNotValidException ex)
                     {
                         MessageBox.Show(Translations["PrivaTix.Exceptions.ContactEmailNotValidException.Text"], Translations["PrivaTix.Exceptions.ContactEmailNotValidException.Title"], MessageBoxButton.OK, MessageBoxImage.Asterisk);
-                        Logger.Warn("[SaveContact] EmailDouble" + idx.Message);
+                        Logger.Warn("[SaveContact] EmailDouble" + ex.Message);
                     }
                 }
 
@@ -431,11 +431,11 @@ namespace PrivaTix.ViewModel
                             }
                         }
                     }
-                    catch(Exception idx)
+                    catch(Exception ex)
                     {
-                        this.Logger.Error("[ChoosePicture]" + idx.Message);
-                        // Rethrowing with throw idx resets the stack trace to this method.
-                        throw idx;
+                        this.Logger.Error("[ChoosePicture]" + ex.Message);
+                        // Rethrowing with throw ex resets the stack trace to this method.
+                        throw ex;
                     }
                 }
             #endregion
