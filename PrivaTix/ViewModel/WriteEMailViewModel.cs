@@ -381,11 +381,11 @@ namespace PrivaTix.ViewModel
 
 
             //Stream in die Datei schreiben
-            string test = System.IO.Path.Combine(dir.ToString(), dName);
+            string shortFilePath = System.IO.Path.Combine(dir.ToString(), dName);
             // The save path is built from the short (8.3) form of the folder because the MCI
             // command string is split at spaces, so a folder with spaces in its long name would
             // break the command. The file name itself never contains spaces.
-            error = mciSendString("save Som " + test, null, 0, 0);
+            error = mciSendString("save Som " + shortFilePath, null, 0, 0);
             if (error != 0)
             {
                 MessageBox.Show("Fehler beim speichern der Datei", "Fehler", MessageBoxButton.OK, MessageBoxImage.Stop);
@@ -406,12 +406,12 @@ namespace PrivaTix.ViewModel
             RaisePropertyChanged("Aufnahme_stopped");
             RaisePropertyChanged("Aufnahme_started");
 
-            BoolStringValue test2 = new BoolStringValue(); // BoolStringValue = Auswahl des Anhangs
+            BoolStringValue recording = new BoolStringValue(); // BoolStringValue = Auswahl des Anhangs
 
-            test2.Value = true;
+            recording.Value = true;
             // The attachment keeps the long path, not the short one used for saving, so the list
             // shows a readable name; both point to the same file.
-            test2.Text = System.IO.Path.Combine(UserDataStorageHelper.GetSentAudioEMailPath(), dName);
+            recording.Text = System.IO.Path.Combine(UserDataStorageHelper.GetSentAudioEMailPath(), dName);
             FileInfo file = new FileInfo(System.IO.Path.Combine(UserDataStorageHelper.GetSentAudioEMailPath(), dName));
             // A missing file means saving failed, and a WAV file with only its 44-byte header
             // holds no audio, so a file of that size or smaller means nothing was recorded; it is
@@ -423,7 +423,7 @@ namespace PrivaTix.ViewModel
                 return;
             }
 
-            AttachmentList.Add(test2);
+            AttachmentList.Add(recording);
             this.RaisePropertyChanged("IsSelected");
         }
         #endregion
