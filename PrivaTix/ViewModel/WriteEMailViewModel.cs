@@ -39,7 +39,7 @@ namespace PrivaTix.ViewModel
         private RelayCommand<BoolStringValue> cmdAttachmentSelected;
 
         private IList<EMailAccount> mAccounts;
-        private IList<EMailAccount> mAccounts2;
+        private IList<EMailAccount> mExchangeAccounts;
         private string cmdSetWindowTitle;
 
         private int started = 0;
@@ -123,7 +123,7 @@ namespace PrivaTix.ViewModel
             {
                 // A new view over the outgoing accounts, Exchange accounts included, is built on
                 // every read.
-                return new CollectionView(mAccounts.Concat(mAccounts2).ToList());
+                return new CollectionView(mAccounts.Concat(mExchangeAccounts).ToList());
             }
         }
 
@@ -185,11 +185,11 @@ namespace PrivaTix.ViewModel
 
 
                 mAccounts = UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.OUT);
-                mAccounts2 = UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.OUTEXCHANGE);
+                mExchangeAccounts = UserData.EMailAccountConfig.GetEMailAccountsOfType(EMailAccountType.OUTEXCHANGE);
 
                 // Without any outgoing account the view is not shown; after the notice the user is
                 // sent back to where the writer was opened from.
-                if (mAccounts.Count == 0 && mAccounts2.Count == 0)
+                if (mAccounts.Count == 0 && mExchangeAccounts.Count == 0)
                 {
                     if (MessageBox.Show(Translations["PrivaTix.WriteEMailView.NoSMTPConfigured.Text"], Translations["PrivaTix.WriteEMailView.NoSMTPConfigured.Title"], MessageBoxButton.OK, MessageBoxImage.Information) == MessageBoxResult.OK)
                     {
@@ -215,7 +215,7 @@ namespace PrivaTix.ViewModel
                 {
                     // With no account chosen, the first outgoing account is preselected. HasChanges
                     // is reset so this default alone does not trigger the save-as-draft question.
-                    if (EMail.EMailAccount == null && (mAccounts.Count > 0) | (mAccounts2.Count > 0))
+                    if (EMail.EMailAccount == null && (mAccounts.Count > 0) | (mExchangeAccounts.Count > 0))
                     {
                         EMail.EMailAccount = EMailAccounts.GetItemAt(0) as EMailAccount;
                         EMail.HasChanges = false;
