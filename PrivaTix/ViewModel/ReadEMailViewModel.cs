@@ -732,26 +732,26 @@ namespace PrivaTix.ViewModel
             builder.IncludeAttachments = true;
             builder.HtmlReplyTemplate = htmlTemplate;
             builder.SubjectReplyTemplate = prefix + " [Original.Subject]";
-            MailBuilder expreplyBuilder = builder.Reply(textMail.Sender);
+            MailBuilder replyMailBuilder = builder.Reply(textMail.Sender);
 
-            IMail exbuildmail = expreplyBuilder.Create();
+            IMail replyMail = replyMailBuilder.Create();
 
-            if (exbuildmail.HtmlData == null)
+            if (replyMail.HtmlData == null)
             {
 
                 string htmldata = "";
                 htmldata = EMail.Content;
                 htmldata = htmldata.Replace("\n", "<br />");
-                expreplyBuilder.Html = htmldata;
+                replyMailBuilder.Html = htmldata;
 
-                exbuildmail = expreplyBuilder.Create();
-                ReplyBuilder builder1 = exbuildmail.Reply();
-                builder1.IncludeAttachments = true;
-                builder1.HtmlReplyTemplate = htmlTemplate;
-                builder1.SubjectReplyTemplate = prefix + " [Original.Subject]";
-                expreplyBuilder = builder1.Reply(textMail.Sender);
+                replyMail = replyMailBuilder.Create();
+                ReplyBuilder htmlReplyBuilder = replyMail.Reply();
+                htmlReplyBuilder.IncludeAttachments = true;
+                htmlReplyBuilder.HtmlReplyTemplate = htmlTemplate;
+                htmlReplyBuilder.SubjectReplyTemplate = prefix + " [Original.Subject]";
+                replyMailBuilder = htmlReplyBuilder.Reply(textMail.Sender);
 
-                exbuildmail = expreplyBuilder.Create();
+                replyMail = replyMailBuilder.Create();
 
             }
             return new WriteEMailViewModel
@@ -759,9 +759,9 @@ namespace PrivaTix.ViewModel
                 EMail =
                 {
                     Attachments = new List<string>(EMail.Attachments),
-                    Subject = exbuildmail.Subject,
-                    EMailData = exbuildmail,
-                    Content = exbuildmail.HtmlData.Text,
+                    Subject = replyMail.Subject,
+                    EMailData = replyMail,
+                    Content = replyMail.HtmlData.Text,
                     SourceListView = EMailListViewType.Sent,
                     CurrentListView = EMailListViewType.Sent,
                     EMailState = EMailState.New
