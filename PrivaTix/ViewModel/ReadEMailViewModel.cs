@@ -261,7 +261,7 @@ namespace PrivaTix.ViewModel
 
             string path;
             string[] split;
-            StringBuilder longBuilder = new StringBuilder(255);
+            StringBuilder shortPathBuilder = new StringBuilder(255);
 
             foreach (MimeData attachment in EMail.EMailData.Attachments)
             {
@@ -271,9 +271,9 @@ namespace PrivaTix.ViewModel
 
                     attachment.Save(Path.Combine(UserDataStorageHelper.GetReceivedAudioEMailPath(), attachment.SafeFileName));
                     path = Path.Combine(UserDataStorageHelper.GetReceivedAudioEMailPath(), attachment.SafeFileName);
-                    GetShortPathName(path, longBuilder, longBuilder.Capacity);
+                    GetShortPathName(path, shortPathBuilder, shortPathBuilder.Capacity);
 
-                    file_names[count] = longBuilder.ToString();
+                    file_names[count] = shortPathBuilder.ToString();
 
                     count++;
                 }
