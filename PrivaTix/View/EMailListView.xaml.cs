@@ -36,7 +36,7 @@ namespace PrivaTix.View
             }
         }
 
-        private void dataGrid_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void dataGrid_KeyUp(object sender, KeyEventArgs e)
         {
             // i alternates between 0 and 1, so Tab jumps to btnBackToEMailMenu only when i is 1;
             // at 0 it just counts the Tab. Other keys are not counted.

@@ -27,7 +27,7 @@ namespace PrivaTix.View
         /// cancelled, and only http, https and mailto links are handed to the system's default
         /// handler, so other schemes go nowhere.
         /// </summary>
-        private void webBrowser1_Navigated(object sender, NavigatingCancelEventArgs e)
+        private void webBrowser_Navigating(object sender, NavigatingCancelEventArgs e)
         {
             if (i > 0)
             {
