@@ -16,7 +16,7 @@ namespace PrivaTix.View
     /// </summary>
     public partial class EMailListView : System.Windows.Controls.UserControl
     {
-        int i = 0;
+        int tabCount = 0;
         public EMailListView()
         {
             InitializeComponent();
@@ -38,16 +38,16 @@ namespace PrivaTix.View
 
         private void dataGrid_KeyUp(object sender, KeyEventArgs e)
         {
-            // i alternates between 0 and 1, so Tab jumps to btnBackToEMailMenu only when i is 1;
-            // at 0 it just counts the Tab. Other keys are not counted.
-            if ((e.Key == Key.Tab) && (i == 1))
+            // tabCount alternates between 0 and 1, so Tab jumps to btnBackToEMailMenu only when
+            // tabCount is 1; at 0 it just counts the Tab. Other keys are not counted.
+            if ((e.Key == Key.Tab) && (tabCount == 1))
             {
                 this.btnBackToEMailMenu.Focus();
-                i--;
+                tabCount--;
             }
             else if (e.Key == Key.Tab)
             {
-                i++;
+                tabCount++;
             }
             
         }

@@ -15,7 +15,7 @@ namespace PrivaTix.View
     /// </summary>
     public partial class ReadEMailView : UserControl
     {
-        private int i = 0;
+        private int navigationCount = 0;
         public ReadEMailView()
         {
             InitializeComponent();
@@ -29,7 +29,7 @@ namespace PrivaTix.View
         /// </summary>
         private void webBrowser_Navigating(object sender, NavigatingCancelEventArgs e)
         {
-            if (i > 0)
+            if (navigationCount > 0)
             {
                 e.Cancel = true;
                 if (e.Uri != null && (e.Uri.Scheme == Uri.UriSchemeHttp || e.Uri.Scheme == Uri.UriSchemeHttps || e.Uri.Scheme == Uri.UriSchemeMailto))
@@ -38,9 +38,9 @@ namespace PrivaTix.View
                 }
             }
 
-            // Counts every navigation, so resetting i would let the next link load inside the
-            // control.
-            i++;
+            // Counts every navigation, so resetting navigationCount would let the next link load
+            // inside the control.
+            navigationCount++;
         }
 
     
