@@ -250,7 +250,7 @@ namespace PrivaTix.ViewModel
             Messenger.Instance.Send("cmdSetHeaderMainMenu");
         }
 
-        #region ShowEMailMenuMessageBox
+        #region ShowEMailMenuCommand
         RelayCommand cmdShowEMailMenu;
 
         public ICommand ShowEMailMenuCommand
@@ -269,7 +269,7 @@ namespace PrivaTix.ViewModel
             Messenger.Instance.Send("EMailsMenuView", "cmdSetCurrentContentByName");
             Messenger.Instance.Send("cmdSetHeaderEMailsMenu");
         }
-        #endregion // ShowEMailMenuMessageBox
+        #endregion // ShowEMailMenuCommand
 
         #region ShowCommand
 
