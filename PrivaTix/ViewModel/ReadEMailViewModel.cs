@@ -659,9 +659,7 @@ namespace PrivaTix.ViewModel
 
 
                     SaveFileDialog sfd = new SaveFileDialog();
-                    string DefaultPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     sfd.RestoreDirectory = true;
-                    String initDirectory = sfd.FileName;
                     count = 0;
 
                     if (UserSettings.FileSave)
