@@ -1,7 +1,6 @@
 namespace PrivaTix.Configuration
 {
     using System.Windows;
-    using System.Windows.Controls;
 
     using PrivaTix.Configuration.ViewModel;
     using PrivaTix.Mvvm.Locator;

@@ -1,6 +1,4 @@
-using System.Windows;
 using PrivaTix.Mvvm.Model;
-using PrivaTix.Mvvm.Notification;
 
 namespace PrivaTix.Configuration.Symbols {
     /// <summary>

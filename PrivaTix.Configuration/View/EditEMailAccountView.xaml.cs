@@ -2,8 +2,6 @@ namespace PrivaTix.Configuration.View
 {
     using System.Windows;
     using System.Windows.Controls;
-    using System.Windows.Ink;
-    using System.Windows.Media.Animation;
 
     using PrivaTix.Configuration.ViewModel;
     

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using PrivaTix.Common.Configs;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;
 using PrivaTix.Mvvm.Messaging;

@@ -1,4 +1,3 @@
-using System;
 using PrivaTix.Common.Configs;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;

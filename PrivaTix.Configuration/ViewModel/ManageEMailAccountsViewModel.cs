@@ -5,15 +5,12 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using System.Windows.Threading;
-using PrivaTix.Common;
 using PrivaTix.Common.Configs;
 using PrivaTix.Common.Helper;
 using PrivaTix.Common.Model;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;
 using PrivaTix.Mvvm.Messaging;
-using PrivaTix.Mvvm.Undo;
 using PrivaTix.Mvvm.ViewModel;
 
 namespace PrivaTix.Configuration.ViewModel {

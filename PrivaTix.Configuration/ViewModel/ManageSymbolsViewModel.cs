@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Windows.Input;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using PrivaTix.Common.Helper;

@@ -1,4 +1,3 @@
-using PrivaTix.Common.Configs;
 using PrivaTix.Configuration.Translations;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;

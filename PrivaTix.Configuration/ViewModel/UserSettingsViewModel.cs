@@ -1,11 +1,7 @@
 using System.Windows.Input;
-using PrivaTix.Common.Configs;
-using PrivaTix.Common.Model;
 using PrivaTix.Mvvm.Commanding;
 using PrivaTix.Mvvm.Locator;
 using PrivaTix.Mvvm.Messaging;
-using PrivaTix.Mvvm.Model;
-using PrivaTix.Mvvm.Translations;
 using PrivaTix.Mvvm.ViewModel;
 
 namespace PrivaTix.Configuration.ViewModel {
