@@ -61,9 +61,9 @@ namespace PrivaTix.Configuration.Symbols
                     XDocument mainDoc = XDocument.Load(mFilePath + @"\Symbols.xml");
                     if (mainDoc != null)
                     {
-                        var item = from c in mainDoc.Root.Elements("Symbol")
-                                   select c;
-                        foreach (var sym in item)
+                        var symbolElements = from c in mainDoc.Root.Elements("Symbol")
+                                             select c;
+                        foreach (var sym in symbolElements)
                         {
                             SymbolListItem symbolItem = new SymbolListItem();
                             // A Symbol element without a Key or Value attribute throws here; the
@@ -90,12 +90,12 @@ namespace PrivaTix.Configuration.Symbols
             if(File.Exists(mFilePath + @"\Symbols.xml"))
             {
                 XDocument mainDoc = XDocument.Load(mFilePath + @"\Symbols.xml");
-                var item = mainDoc.Root.Elements("Symbol");
+                var symbolElements = mainDoc.Root.Elements("Symbol");
                 foreach (var si in SymbolList)
                 {
                     // Only the first element with a matching key is updated; list entries whose
                     // key is absent from the file are dropped.
-                    XElement element = (from e in item where e.Attribute("Key").Value == si.Key select e).FirstOrDefault();
+                    XElement element = (from e in symbolElements where e.Attribute("Key").Value == si.Key select e).FirstOrDefault();
                     if (element != null)
                     {
                         element.Attribute("Value").Value = si.ImageFilePath;
