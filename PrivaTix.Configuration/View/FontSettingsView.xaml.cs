@@ -23,11 +23,11 @@ namespace PrivaTix.Configuration.View
         /// <param name="e"></param>
         private void Button_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.ColorDialog color = new System.Windows.Forms.ColorDialog();
+            System.Windows.Forms.ColorDialog colorDialog = new System.Windows.Forms.ColorDialog();
             // Color.Name gives a known colour's name, or the ARGB value in hex for a custom
             // colour; a cancelled dialog keeps the colour chosen before.
-            if (color.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-                selected_color = color.Color.Name;
+            if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                selected_color = colorDialog.Color.Name;
         }
     }
 }
