@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -168,8 +167,7 @@ namespace PrivaTix.Configuration.ViewModel {
             mEMailAccountList.Clear();
             CurrentSelectedEMailAccount = null;
             if (mEMailAccountConfig != null && mEMailAccountConfig.LoadEMailAccountConfig()) {
-                List<EMailAccount> accounts = mEMailAccountConfig.EMailAccounts;
-                foreach (EMailAccount item in accounts) {
+                foreach (EMailAccount item in mEMailAccountConfig.EMailAccounts) {
                     mEMailAccountList.Add(new EditEMailAccountViewModel(item, mEMailAccountConfig));
                 }
 
