@@ -192,12 +192,12 @@ namespace PrivaTix.Configuration.ViewModel {
 
         private void DeleteEMailAccount() {
             if (CurrentSelectedEMailAccount != null) {
-                string headerText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.DeleteDialog.Text"];
+                string messageBoxText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.DeleteDialog.Text"];
                 string caption = this.Translations["PrivaTix.Config.ManageEMailAccountsView.DeleteDialog.Header"];
                 MessageBoxButton button = MessageBoxButton.YesNo;
                 MessageBoxImage icon = MessageBoxImage.Question;
 
-                if (MessageBox.Show(headerText, caption, button, icon) == MessageBoxResult.Yes) {
+                if (MessageBox.Show(messageBoxText, caption, button, icon) == MessageBoxResult.Yes) {
                     // Deletes from the configuration and then reloads, so the list always mirrors
                     // the stored state rather than being edited in place.
                     this.mEMailAccountConfig.DeleteEMailAccount(CurrentSelectedEMailAccount.EMailAccount);
@@ -205,11 +205,11 @@ namespace PrivaTix.Configuration.ViewModel {
                 }
             }
             else {
-                string headerText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.NonSelectedDialog.Text"];
+                string messageBoxText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.NonSelectedDialog.Text"];
                 string caption = this.Translations["PrivaTix.Config.ManageEMailAccountsView.DeleteDialog.Header"];
                 MessageBoxButton button = MessageBoxButton.OK;
                 MessageBoxImage icon = MessageBoxImage.Exclamation;
-                MessageBox.Show(headerText, caption, button, icon);
+                MessageBox.Show(messageBoxText, caption, button, icon);
             }
         }
         #endregion
@@ -235,11 +235,11 @@ namespace PrivaTix.Configuration.ViewModel {
                 }
             }
             else {
-                string headerText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.NonSelectedDialog.Text"];
+                string messageBoxText = this.Translations["PrivaTix.Config.ManageEMailAccountsView.NonSelectedDialog.Text"];
                 string caption = this.Translations["PrivaTix.Config.ManageEMailAccountsView.EditDialog.Text"];
                 MessageBoxButton button = MessageBoxButton.OK;
                 MessageBoxImage icon = MessageBoxImage.Exclamation;
-                MessageBox.Show(headerText, caption, button, icon);
+                MessageBox.Show(messageBoxText, caption, button, icon);
             }
         }
         #endregion
