@@ -169,7 +169,6 @@ namespace PrivaTix.Configuration.ViewModel
             
             string key;
             string desc;
-            string language;
             string translation;
             TranslationListItem item;
 
@@ -178,13 +177,9 @@ namespace PrivaTix.Configuration.ViewModel
                 key = trans.Key;
                 desc = trans.Description;
                 
-                foreach (string pair in trans.Texts.Keys)
+                foreach (string language in trans.Texts.Keys)
                 {
-                    language = "";
-                    translation = "";
-
-                    language = pair;
-                    translation = trans.Texts[pair];
+                    translation = trans.Texts[language];
 
                     // One row per key and language: a key with three languages gives three rows.
                     // A new row counts as unchanged, so ShowUserSettingsMenu reacts only to later
