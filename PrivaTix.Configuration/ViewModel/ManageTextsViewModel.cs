@@ -170,7 +170,6 @@ namespace PrivaTix.Configuration.ViewModel
             string key;
             string desc;
             string translation;
-            TranslationListItem item;
 
             foreach (Translation trans in this.mTransEdit.TranslationList)
             {
@@ -184,9 +183,7 @@ namespace PrivaTix.Configuration.ViewModel
                     // One row per key and language: a key with three languages gives three rows.
                     // A new row counts as unchanged, so ShowUserSettingsMenu reacts only to later
                     // edits.
-                    item = new TranslationListItem(key, desc, language, translation);
-
-                    this.mTranslationList.Add(item);
+                    this.mTranslationList.Add(new TranslationListItem(key, desc, language, translation));
                 }
             }
 
