@@ -71,8 +71,7 @@ namespace PrivaTix.Configuration.ViewModel
                 // means no voice is available.
                 foreach (InstalledVoice voice in speaker.GetInstalledVoices())
                 {
-                    VoiceInfo info = voice.VoiceInfo;
-                    this.mVoices.Add(info.Name);
+                    this.mVoices.Add(voice.VoiceInfo.Name);
                 }
 
                 // Font sizes 8 to 28 inclusive.
