@@ -1,4 +1,3 @@
-using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -75,7 +74,7 @@ namespace PrivaTix.Configuration.ViewModel {
             mEMailAccountConfig.FilePath = UserDataStorageHelper.GetAccountConfigPath();
             // Edit view models send this message after a save or close, so the list reloads from
             // the shared configuration.
-            Messenger.Instance.Register(this, "cmdUpdateEMailAccountList", new Action(LoadEMailAccounts));
+            Messenger.Instance.Register(this, "cmdUpdateEMailAccountList", LoadEMailAccounts);
         }
         #endregion
 
